@@ -1,0 +1,44 @@
+// Stand-in for Unity's UI (UnityEngine.UI): components that hold what the game sets on them. A Button
+// press (by the host) invokes onClick when the button is active and interactable.
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+    }
+
+    public class Text : Graphic
+    {
+        public string text = "";
+    }
+
+    public class Image : Graphic
+    {
+        public Sprite sprite;
+        public float fillAmount = 1;
+    }
+
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+    }
+
+    public class Button : Selectable
+    {
+        public UnityEvent onClick = new UnityEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public bool isOn;
+    }
+
+    public class ScrollRect : Behaviour { }
+
+    public class InputField : Selectable
+    {
+        public string text = "";
+    }
+}

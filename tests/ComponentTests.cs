@@ -1,0 +1,25 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The stand-alone components, each put on an object with frames run.</summary>
+public class ComponentTests
+{
+    [Fact]
+    public void DemoTargetMoverStepsThroughItsPositionsAndWrapsRound()
+    {
+        TestEngine.Fresh();
+        var a = new GameObject("a").transform;
+        var b = new GameObject("b").transform;
+        b.position = new Vector3(5, 0, 0);
+        var mover = new GameObject("mover").AddComponent<DemoTargetMover>();
+        mover.positions = new[] { a, b };
+        mover.moveTime = 0.5f;
+
+        Engine.Step();
+        Assert.Equal(a.position, mover.transform.position);
+        Engine.Run(0.6f);
+        Assert.Equal(b.position, mover.transform.position);
+        Engine.Run(0.6f);
+        Assert.Equal(a.position, mover.transform.position);
+    }
+}
