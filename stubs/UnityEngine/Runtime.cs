@@ -62,28 +62,35 @@ namespace UnityEngine
         public static void Quit() => Engine.Quit();
     }
 
+    // Each key holds an int, a float or a string; a Get of another type than the key holds gives the
+    // default, as in Unity.
     public static class PlayerPrefs
     {
-        static Dictionary<string, JsonElement> values = new Dictionary<string, JsonElement>();
+        class Store
+        {
+            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
+            public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
+            public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
+        }
+
+        static Store store = new Store();
         static string loadedFrom;
 
         static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
-        static Dictionary<string, JsonElement> Values
+        static Store Values
         {
             get
             {
                 if (loadedFrom != FilePath) Reload();
-                return values;
+                return store;
             }
         }
 
         internal static void Reload()
         {
             loadedFrom = FilePath;
-            values = File.Exists(loadedFrom)
-                ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(loadedFrom))
-                : new Dictionary<string, JsonElement>();
+            store = File.Exists(loadedFrom) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(loadedFrom)) : new Store();
         }
 
         public static void Save()
@@ -92,20 +99,19 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
 
-        static void Set(string key, object value) => Values[key] = JsonSerializer.SerializeToElement(value);
+        static void Remove(string key)
+        {
+            Values.ints.Remove(key);
+            store.floats.Remove(key);
+            store.strings.Remove(key);
+        }
 
-        public static void SetInt(string key, int value) => Set(key, value);
-        public static void SetFloat(string key, float value) => Set(key, value);
-        public static void SetString(string key, string value) => Set(key, value);
+        public static void SetInt(string key, int value) { Remove(key); store.ints[key] = value; }
+        public static void SetFloat(string key, float value) { Remove(key); store.floats[key] = value; }
+        public static void SetString(string key, string value) { Remove(key); store.strings[key] = value; }
 
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0) =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-        public static string GetString(string key, string defaultValue = "") =>
-            Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
-
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteAll() => Values.Clear();
+        public static int GetInt(string key, int defaultValue = 0) => Values.ints.TryGetValue(key, out int v) ? v : defaultValue;
+        public static float GetFloat(string key, float defaultValue = 0) => Values.floats.TryGetValue(key, out float v) ? v : defaultValue;
+        public static string GetString(string key, string defaultValue = "") => Values.strings.TryGetValue(key, out string v) ? v : defaultValue;
     }
 }
