@@ -1,3 +1,4 @@
+using BeautifulTransitions.Scripts.Transitions.Components.Screen;
 using UnityEngine;
 using Xunit;
 
@@ -21,5 +22,33 @@ public class ComponentTests
         Assert.Equal(b.position, mover.transform.position);
         Engine.Run(0.6f);
         Assert.Equal(a.position, mover.transform.position);
+    }
+
+    [Fact]
+    public void WipeEffectRunsItsActionUnderTheCoveredScreenAndUncoversHalfASecondLater()
+    {
+        TestEngine.Fresh();
+        var go = new GameObject("wipe");
+        var screen = go.AddComponent<WipeScreen>();
+        screen.OutTime = 0.4f;
+        var wipe = go.AddComponent<WipeEffect>();
+        wipe.wipeScreen = screen;
+        wipe.overlayTexture = new Texture2D();
+        wipe.wipeTexture = new Texture2D();
+        Engine.Step();
+        bool ran = false, coveredWhenRun = false;
+        wipe.StartWipe(() => { ran = true; coveredWhenRun = screen.Covered; });
+
+        Engine.Run(0.3f);
+        Assert.False(ran);
+        Engine.Run(0.1f);
+        Assert.True(ran);
+        Assert.True(coveredWhenRun);
+        Engine.Run(0.4f);
+        Assert.True(screen.Covered);
+        Engine.Run(0.1f);
+        Assert.False(screen.Covered);
+        Engine.Run(screen.InTime);
+        Assert.Equal(0, screen.Progress);
     }
 }
