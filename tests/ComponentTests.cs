@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The stand-alone components, each put on an object with frames run.</summary>
@@ -21,5 +22,23 @@ public class ComponentTests
         Assert.Equal(b.position, mover.transform.position);
         Engine.Run(0.6f);
         Assert.Equal(a.position, mover.transform.position);
+    }
+
+    [Fact]
+    public void TipPopRisesTheTipInItsTimeThenDestroysIt()
+    {
+        TestEngine.Fresh();
+        new GameObject("Canvas");
+        GameObject prefab = Engine.Prefab("tip");
+        prefab.AddComponent<Text>();
+        Resources.Register("tip", prefab);
+        TipPop.GenerateTip("+5", 1f);
+        Transform tip = GameObject.Find("tip(Clone)").transform;
+
+        Engine.Run(1 - Engine.FrameTime);
+        Assert.True(tip != null && tip.localPosition.y < 100);
+        Engine.Step();
+        Assert.Equal(Vector3.up * 100, tip.localPosition);
+        Assert.True(tip == null);
     }
 }
