@@ -1,5 +1,6 @@
 using BeautifulTransitions.Scripts.Transitions.Components.Screen;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The stand-alone components, each put on an object with frames run.</summary>
@@ -25,6 +26,7 @@ public class ComponentTests
     }
 
     [Fact]
+<<<<<<< HEAD
     public void WipeEffectRunsItsActionUnderTheCoveredScreenAndUncoversHalfASecondLater()
     {
         TestEngine.Fresh();
@@ -50,5 +52,22 @@ public class ComponentTests
         Assert.False(screen.Covered);
         Engine.Run(screen.InTime);
         Assert.Equal(0, screen.Progress);
+=======
+    public void TipPopRisesTheTipInItsTimeThenDestroysIt()
+    {
+        TestEngine.Fresh();
+        new GameObject("Canvas");
+        GameObject prefab = Engine.Prefab("tip");
+        prefab.AddComponent<Text>();
+        Resources.Register("tip", prefab);
+        TipPop.GenerateTip("+5", 1f);
+        Transform tip = GameObject.Find("tip(Clone)").transform;
+
+        Engine.Run(1 - Engine.FrameTime);
+        Assert.True(tip != null && tip.localPosition.y < 100);
+        Engine.Step();
+        Assert.Equal(Vector3.up * 100, tip.localPosition);
+        Assert.True(tip == null);
+>>>>>>> dotween
     }
 }
