@@ -26,7 +26,6 @@ public class ComponentTests
     }
 
     [Fact]
-<<<<<<< HEAD
     public void WipeEffectRunsItsActionUnderTheCoveredScreenAndUncoversHalfASecondLater()
     {
         TestEngine.Fresh();
@@ -52,7 +51,9 @@ public class ComponentTests
         Assert.False(screen.Covered);
         Engine.Run(screen.InTime);
         Assert.Equal(0, screen.Progress);
-=======
+    }
+
+    [Fact]
     public void TipPopRisesTheTipInItsTimeThenDestroysIt()
     {
         TestEngine.Fresh();
@@ -68,6 +69,5 @@ public class ComponentTests
         Engine.Step();
         Assert.Equal(Vector3.up * 100, tip.localPosition);
         Assert.True(tip == null);
->>>>>>> dotween
     }
 }

@@ -91,7 +91,7 @@ namespace UnityEngine
             if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray) return true;
             if (engineType || typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return true;
-            return (t.Attributes & TypeAttributes.Serializable) != 0 && !typeof(IEnumerable).IsAssignableFrom(t);
+            return t.IsSerializable && !typeof(IEnumerable).IsAssignableFrom(t);
         }
 
         static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
