@@ -13,6 +13,9 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color = Color.white;
+        /// <summary>The shader's float properties the game set.</summary>
+        public readonly Dictionary<string, float> Floats = new Dictionary<string, float>();
+        public void SetFloat(string name, float value) => Floats[name] = value;
     }
 
     public class AudioSource : Behaviour
