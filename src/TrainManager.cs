@@ -682,7 +682,7 @@ public class TrainManager : MonoBehaviour
                     }
                     else
                     {
-                        TipPop.GenerateTip("广告未加载好");
+                        TipPop.GenerateTip("广告未加载好", 0.5f);
                     }
                 });
 
