@@ -42,3 +42,25 @@ namespace UnityEngine.UI
         public string text = "";
     }
 }
+
+namespace UnityEngine.UI
+{
+    // The scene's grids: places the active children in rows of constraintCount cells, cellSize apart,
+    // from the top left (local x to the right, local y down), as Unity's layout does each frame.
+    public class GridLayoutGroup : MonoBehaviour
+    {
+        public Vector2 cellSize = new Vector2(100, 100);
+        public int constraintCount = 8;
+
+        void LateUpdate()
+        {
+            int i = 0;
+            foreach (Transform child in transform)
+            {
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(i % constraintCount * cellSize.x, -(i / constraintCount) * cellSize.y, 0);
+                i++;
+            }
+        }
+    }
+}
