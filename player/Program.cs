@@ -122,6 +122,8 @@ static class Program
             if (image.sprite != null) sb.Append($" sprite={image.sprite.name}");
         }
         if (t.GetComponent<Toggle>() is Toggle toggle) sb.Append(toggle.isOn ? " [on]" : " [off]");
+        if (t.GetComponent<Animator>() is Animator anim && anim.LastTrigger != null) sb.Append(" animator=" + anim.LastTrigger);
+        if (t.GetComponent<ParticleSystem>() is ParticleSystem ps && ps.isPlaying) sb.Append(" [playing]");
         if (t.GetComponent<Button>() is Button b && !b.interactable) sb.Append(" [not interactable]");
         Vector3 p = t.position;
         sb.Append($" ({p.x:F1}, {p.y:F1}, {p.z:F1})");

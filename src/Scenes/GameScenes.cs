@@ -8,5 +8,7 @@ public static class GameScenes
     public static void Register()
     {
         Engine.RegisterScene("Main", MainScene.Build);
+        Engine.RegisterScene("Xi1", Xi1Scene.Build);
+        Engine.RegisterScene("Shooter", ShooterScene.Build);
     }
 }

@@ -2,6 +2,8 @@
 // position and scale, rotation ignored), rays and overlaps test them with layer masks, rigidbodies move
 // by their velocity each physics step, and trigger enter/exit messages go to both objects when a
 // collider overlaps a trigger and one of them has a Rigidbody. There is no gravity or collision response.
+// A playing particle system's particles hit the first solid collider straight ahead of it, one each
+// physics step (OnParticleCollision, with the system's object).
 using System;
 using System.Collections.Generic;
 
@@ -200,7 +202,11 @@ namespace UnityEngine
         {
             if (a is SphereCollider sa) return OverlapSphereWith(sa, b);
             if (b is SphereCollider sb) return OverlapSphereWith(sb, a);
-            Bounds x = a.bounds, y = b.bounds;
+            return Touch(a.bounds, b.bounds);
+        }
+
+        static bool Touch(Bounds x, Bounds y)
+        {
             for (int i = 0; i < 3; i++)
                 if (x.max[i] < y.min[i] || y.max[i] < x.min[i]) return false;
             return true;
@@ -230,10 +236,12 @@ namespace UnityEngine
 
             var now = new HashSet<(Collider, Collider)>();
             var withBody = all.FindAll(c => c.attachedRigidbody != null);
+            var box = new Dictionary<Collider, Bounds>();
+            foreach (Collider c in all) box[c] = c.bounds;
             foreach (Collider a in withBody)
                 foreach (Collider b in all)
                 {
-                    if (a == b || a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger)) continue;
+                    if (a == b || a.gameObject == b.gameObject || !(a.isTrigger || b.isTrigger) || !Touch(box[a], box[b])) continue;
                     var pair = a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a);
                     if (now.Contains(pair) || (b.attachedRigidbody == a.attachedRigidbody)) continue;
                     if (Overlap(a, b)) now.Add(pair);
@@ -244,6 +252,11 @@ namespace UnityEngine
                 if (!now.Contains(pair)) Notify(pair, "OnTriggerExit");
             touching.Clear();
             touching.UnionWith(now);
+
+            foreach (GameObject go in Engine.SceneObjects())
+                if (go.Live && go.GetComponent<ParticleSystem>() is ParticleSystem ps && ps.isPlaying)
+                    foreach (RaycastHit hit in RaycastAll(new Ray(go.transform.position, go.transform.forward), float.MaxValue))
+                        if (!hit.collider.isTrigger) { Send(hit.collider.gameObject, go, "OnParticleCollision"); break; }
         }
 
         static void Notify((Collider a, Collider b) pair, string message)
@@ -254,9 +267,13 @@ namespace UnityEngine
 
         static void Send(Collider to, Collider other, string message)
         {
-            if (to.destroyed || other.destroyed) return;
-            foreach (Component c in to.gameObject.components.ToArray())
-                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Engine.Send(mb, message, other);
+            if (!to.destroyed && !other.destroyed) Send(to.gameObject, other, message);
+        }
+
+        static void Send(GameObject to, object arg, string message)
+        {
+            foreach (Component c in to.components.ToArray())
+                if (c is MonoBehaviour mb && mb.awoken && !mb.destroyed) Engine.Send(mb, message, arg);
         }
 
         internal static void Reset() => touching.Clear();
