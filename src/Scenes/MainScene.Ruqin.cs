@@ -28,7 +28,7 @@ public static partial class MainScene
     {
         Transform ruqin = SceneKit.Root("Ruqin").At(R.x, R.y, R.z);
         managers.GetComponent<RuqinManager>().ruqinTrans = ruqin;
-        ruqin.Node("personEnterPos").position = new Vector3(-20, 0, 20);
+        ruqin.Node("personEnterPos").position = new Vector3(40, 0, -35);
         ruqin.Node("personPos").position = R + new Vector3(-8, -10, -12);
         ruqin.Node("PsParent");
         SceneKit.Root("ruqinCamera1Pos").At(R.x, 40, R.z).localEulerAngles = new Vector3(60, 0, 0);

@@ -71,6 +71,7 @@ namespace UnityEngine
             finally { Loading = false; }
             var created = createdWhileLoading.ToArray();
             createdWhileLoading.Clear();
+            foreach (Component c in created) Object.FillSerialized(c);
             foreach (Component c in created)
                 if (c is MonoBehaviour mb && !mb.awoken && !mb.destroyed && mb.gameObject.Live) Wake(mb);
         }

@@ -86,6 +86,22 @@ namespace UnityEngine
             }
         }
 
+        // A scene or prefab is deserialized: the game's serialized fields left null get Unity's empty
+        // value (an empty string, array or list, a new serializable object).
+        internal static void FillSerialized(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    Type ft = f.FieldType;
+                    if (f.IsInitOnly || f.GetValue(c) != null || !(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized
+                        || typeof(Object).IsAssignableFrom(ft) || !Copyable(ft, false) || ft.IsValueType) continue;
+                    if (ft == typeof(string)) f.SetValue(c, "");
+                    else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    else if (ft.GetConstructor(Type.EmptyTypes) != null) f.SetValue(c, Activator.CreateInstance(ft));
+                }
+        }
+
         static bool Copyable(Type t, bool engineType)
         {
             if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray) return true;
