@@ -13,6 +13,11 @@ static class Program
     {
         Console.OutputEncoding = Encoding.UTF8;
         GameScenes.Register();
+        if (args.Length >= 2 && args[0] == "--time-server")
+        {
+            Console.WriteLine("time server on 127.0.0.1:" + TimeServer.Start(int.Parse(args[1])));
+            args = args[2..];
+        }
         string scene = args.Length > 0 ? args[0] : "0";
         int index = int.TryParse(scene, out int i) ? i : Engine.SceneIndex(scene);
         Engine.Reset();
