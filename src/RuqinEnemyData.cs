@@ -26,7 +26,7 @@ public class RuqinEnemyData : MonoBehaviour
     {
         string[] names = { "咸鱼步兵", "咸鱼弓兵", "鱼刺客", "咸鱼炸弹兵", "咸鱼盾兵", "鱼法师", "巨型鱼", "自爆鱼",
             "投石鱼", "死灵法师", "鱼奶妈", "鱼骑士" };
-        int[] slots = { 3, 2, 4, 10, 9, 11, 17, 16, 18, 24, 23, 25, 1, 5, 8, 12, 15, 19, 22, 26, 6, 13, 20 };
+        int[] slots = { 3, 2, 4, 10, 9, 11, 17, 16, 18, 24, 23, 25, 1, 5, 8, 12, 15, 19, 22, 21, 6, 13, 20 };
         enemyDic = new List<List<string>>();
         for (int level = 1; level <= 110; level++)
         {

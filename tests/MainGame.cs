@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 /// <summary>The main scene as the player program starts it: registered, loaded, its first frame run.</summary>
@@ -29,6 +30,31 @@ static class MainGame
         Input.PointerUp();
         Engine.Step();
     }
+
+    /// <summary>The arena as 物种入侵 opens it: RuqinManager.EnterRuqin and its 2.25 s camera move.</summary>
+    public static void EnterArena()
+    {
+        RuqinManager.Instance.EnterRuqin();
+        Engine.Run(2.5f);
+    }
+
+    /// <summary>Where the main camera sees a world object.</summary>
+    public static Vector3 ScreenOf(Transform t) => Camera.main.WorldToScreenPoint(t.position);
+
+    /// <summary>A finger held still on one screen point, then moved to another and released.</summary>
+    public static void DragScreen(Vector3 from, Vector3 to)
+    {
+        Input.PointerDown(from);
+        Engine.Run(0.2f);
+        Input.PointerMove(to);
+        Engine.Run(0.2f);
+        Input.PointerUp();
+        Engine.Step();
+    }
+
+    /// <summary>Whether a tip with that text floats on the canvas.</summary>
+    public static bool Tip(string text) =>
+        Engine.FindPath("Canvas").GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == text);
 
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 

@@ -315,6 +315,8 @@ public static partial class MainScene
                 int units = kind.squad ? squad[s] : 1;
                 for (int u = 0; u < units; u++)
                     Unit(variant.Node("unit" + u).At(u % 3 - 1, 0, u / 3 - 1), kind.unit, kind.weapon, kind.cape);
+                // SetFishStar's star-0 path shows variant 0 and leaves the others as the prefab has them.
+                if (s > 0) variant.Inactive();
             }
             book.fishTrans[i] = fish;
         }

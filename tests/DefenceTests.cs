@@ -1,0 +1,242 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The defence mode: unlock, the arena, buying, arranging, the barrack and the battle.</summary>
+public class DefenceTests
+{
+    static Transform Cell(int i) => Engine.FindPath("Ruqin/Scene/Format/block0/cell" + i);
+
+    static Vector3 CellPoint(int i) => MainGame.ScreenOf(Cell(i));
+
+    static Transform FishOn(int i) => Cell(i).GetComponent<FormatCell>().fish;
+
+    static int Units(string parent) => Engine.FindPath(parent).GetComponentsInChildren<FormatFish>().Length;
+
+    [Fact]
+    public void 解锁入侵RefusesBelowPondLevelTwoAndUnlocksFromIt()
+    {
+        TestEngine.Fresh();
+        MainGame.Start();
+        Transform unlockBtn = Engine.FindPath("Canvas/Pop/ruqinUnlock/content/unlockBtn");
+
+        // 解锁入侵 lies 25 to the left and 10 below the player's start.
+        MainGame.Drag(-250, -100, 1.5f);
+        Engine.Click(unlockBtn);
+        Assert.True(MainGame.Tip("鱼塘等级达到2级后开放"));
+        Assert.Equal(0, PlayerPrefs.GetInt("unlockRuqin", 0));
+
+        Engine.Click(Engine.FindPath("Canvas/Pop/ruqinUnlock/content/backBtn"));
+        Engine.Run(0.2f);
+        PlayerPrefs.SetInt("yutangLevel", 2);
+        MainGame.Drag(0, 0, 0.1f);
+        Engine.Click(unlockBtn);
+
+        Assert.Equal(1, PlayerPrefs.GetInt("unlockRuqin", 0));
+        Assert.Equal(1, PlayerPrefs.GetInt("ruqinLevel", 0));
+        Assert.True(MainGame.Active("Canvas/Top/boneBg"));
+        Assert.False(MainGame.Active("Building/解锁入侵"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void 物种入侵TakesThePlayerToTheArenaAndBackBringsThemHome()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("unlockRuqin", 1);
+        MainGame.Start();
+        Transform camera = Camera.main.transform;
+
+        MainGame.Drag(-250, -100, 1.5f);
+        Engine.Run(9.5f);
+        Assert.True(Vector3.Distance(RuqinManager.Instance.ruqinCamera1Pos.position, camera.position) < 0.01f);
+        Assert.True(MainGame.Active("Canvas/RuqinCanvas/Top/backBtn"));
+        Assert.False(MainGame.Active("Canvas/Down"));
+        Assert.Equal("关卡1", MainGame.Text("Canvas/RuqinCanvas/Down/开战/level"));
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Top/backBtn"));
+        Engine.Run(5);
+        Assert.False(MainGame.Active("Canvas/RuqinCanvas"));
+        Assert.True(MainGame.Active("Canvas/Down"));
+        Vector3 player = PlayerControl.Instance.transform.position;
+        Assert.True(Vector3.Distance(new Vector3(player.x, camera.position.y, player.z), camera.position) < 0.01f);
+        Assert.True(player.x < 100 && Mathf.Abs(player.y) < 0.01f);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void BuyingAFishSpendsBonesAndFillsACellThenTheBarrack()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetFloat("boneCount", 250);
+        PlayerPrefs.SetString("formatInfo_1", "咸鱼步兵_1");
+        PlayerPrefs.SetString("formatInfo_2", "咸鱼步兵_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+        Transform buy = Engine.FindPath("Canvas/RuqinCanvas/Down/抽卡/btn");
+
+        Engine.Click(buy);
+        Assert.Equal("咸鱼步兵_1", PlayerPrefs.GetString("formatInfo_3"));
+        Assert.Equal(4, Engine.FindPath("Ruqin/Scene/SelfFish").childCount);
+        Assert.Equal("3/100", MainGame.Text("Canvas/RuqinCanvas/Down/抽卡/fillText"));
+
+        Engine.Click(buy);
+        Assert.Equal("咸鱼步兵_1", PlayerPrefs.GetString("barrackInfo_0"));
+        Assert.Equal("50", MainGame.Text("Canvas/Top/boneBg/count"));
+        Assert.Equal(6, PlayerPrefs.GetInt("choukaFill"));
+
+        Engine.Click(buy);
+        Assert.True(MainGame.Tip("鱼骨不足"));
+        Assert.Equal(50, PlayerPrefs.GetFloat("boneCount"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("barrackInfo_1", "null_1"));
+        Assert.Equal(6, PlayerPrefs.GetInt("choukaFill"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void DraggingAFishMergesSwapsMovesOrStoresIt()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetString("formatInfo_1", "咸鱼步兵_1");
+        PlayerPrefs.SetString("formatInfo_2", "咸鱼弓兵_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        MainGame.DragScreen(CellPoint(1), CellPoint(0));
+        Engine.Run(0.5f);
+        Assert.Equal("咸鱼步兵_2", PlayerPrefs.GetString("formatInfo_0"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("formatInfo_1"));
+        Assert.True(FishOn(0).Find("star2").gameObject.activeSelf);
+        Assert.Equal(2, Engine.FindPath("Ruqin/Scene/SelfFish").childCount);
+
+        MainGame.DragScreen(CellPoint(2), CellPoint(0));
+        Assert.Equal("咸鱼弓兵_1", PlayerPrefs.GetString("formatInfo_0"));
+        Assert.Equal("咸鱼步兵_2", PlayerPrefs.GetString("formatInfo_2"));
+        Assert.StartsWith("咸鱼弓兵", FishOn(0).name);
+        Assert.Equal(Cell(2).position, FishOn(2).position);
+
+        MainGame.DragScreen(CellPoint(2), CellPoint(3));
+        Assert.Equal("咸鱼步兵_2", PlayerPrefs.GetString("formatInfo_3"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("formatInfo_2"));
+        Assert.Equal(Cell(3).position, FishOn(3).position);
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/军营/btn"));
+        Engine.Run(1.5f);
+        // Below the barrack line (screen y 400) the fish goes into the barrack.
+        MainGame.DragScreen(CellPoint(3), new Vector3(375, 300, 0));
+        Assert.Equal("咸鱼步兵_2", PlayerPrefs.GetString("barrackInfo_0"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("formatInfo_3"));
+        Assert.Equal("1/100", MainGame.Text("Canvas/RuqinCanvas/Pop/barrackPop/Text"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABarrackUnitDraggedOntoTheFormationMergesSwapsOrMoves()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetString("formatInfo_2", "咸鱼弓兵_1");
+        PlayerPrefs.SetString("barrackInfo_0", "咸鱼步兵_1");
+        PlayerPrefs.SetString("barrackInfo_1", "咸鱼弓兵_2");
+        PlayerPrefs.SetString("barrackInfo_2", "咸鱼盾兵_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+        Assert.Equal("<color=#67FF70>3</color>/100", MainGame.Text("Canvas/RuqinCanvas/Down/军营/remain"));
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/军营/btn"));
+        Engine.Run(1.5f);
+        Assert.Equal("3/100", MainGame.Text("Canvas/RuqinCanvas/Pop/barrackPop/Text"));
+        Transform cards = Engine.FindPath("Canvas/RuqinCanvas/Pop/barrackPop/grid/Viewport/Content");
+        Vector3 Card(int slot) => MainGame.ScreenOf(cards.GetComponentsInChildren<BarrackCell>().First(c => c.barrackIndex == slot).transform);
+
+        MainGame.DragScreen(Card(0), CellPoint(0));
+        Engine.Run(0.5f);
+        Assert.Equal("咸鱼步兵_2", PlayerPrefs.GetString("formatInfo_0"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("barrackInfo_0"));
+        Assert.True(FishOn(0).Find("star2").gameObject.activeSelf);
+        Assert.Equal("2/100", MainGame.Text("Canvas/RuqinCanvas/Pop/barrackPop/Text"));
+
+        MainGame.DragScreen(Card(1), CellPoint(2));
+        Assert.Equal("咸鱼弓兵_2", PlayerPrefs.GetString("formatInfo_2"));
+        Assert.Equal("咸鱼弓兵_1", PlayerPrefs.GetString("barrackInfo_1"));
+        Assert.True(FishOn(2).Find("star2").gameObject.activeSelf);
+
+        MainGame.DragScreen(Card(1), CellPoint(1));
+        Assert.Equal("咸鱼弓兵_1", PlayerPrefs.GetString("formatInfo_1"));
+        Assert.Equal("null_1", PlayerPrefs.GetString("barrackInfo_1"));
+        Assert.Equal(Cell(1).position, FishOn(1).position);
+        Assert.Equal("1/100", MainGame.Text("Canvas/RuqinCanvas/Pop/barrackPop/Text"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ABattleIsFoughtToTheEndAndTheWinIsClaimed()
+    {
+        TestEngine.Fresh();
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        Engine.Run(0.5f);
+        Assert.Equal("3", MainGame.Text("Canvas/RuqinCanvas/Top/PK/self/count"));
+        Assert.Equal("1", MainGame.Text("Canvas/RuqinCanvas/Top/PK/enemy/count"));
+        Assert.Equal(0.75f, Engine.FindPath("Canvas/RuqinCanvas/Top/PK/fillBg/fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 3);
+        Engine.Run(8);
+        Assert.Equal(0, Units("Ruqin/Scene/EnemyFish"));
+        Assert.Equal("0", MainGame.Text("Canvas/RuqinCanvas/Top/PK/enemy/count"));
+        Assert.True(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop/content/winTitle"));
+        Assert.True(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop/content/reward/fish"));
+        Assert.False(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop/content/btn/adBtn"));
+        Assert.Equal(2, PlayerPrefs.GetInt("ruqinLevel"));
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Pop/settlePop/content/btn/claimBtn"));
+        Assert.Equal("5", MainGame.Text("Canvas/Top/diamondBg/count"));
+        Assert.Equal(1, PlayerControl.Instance.rightHand.childCount);
+        Assert.Equal(3, Units("Ruqin/Scene/SelfFish"));
+        Assert.Equal(1, Units("Ruqin/Scene/EnemyFish"));
+        Assert.Equal("关卡2", MainGame.Text("Canvas/RuqinCanvas/Down/开战/level"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AtLevelFiveTheTreasureIsWonAndTheAdDoublesTheReward()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        PlayerPrefs.SetInt("ruqinLevel", 5);
+        PlayerPrefs.SetString("formatInfo_0", "咸鱼步兵_3");
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        Engine.Run(10);
+        Assert.True(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop/content/reward/gift"));
+        Assert.Equal(1, PlayerPrefs.GetInt("treasureCount"));
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Pop/settlePop/content/btn/adBtn"));
+        Assert.Equal("10", MainGame.Text("Canvas/Top/diamondBg/count"));
+        Assert.Equal("2", MainGame.Text("Canvas/Top/gift/count"));
+        Assert.True(MainGame.Active("Canvas/Top/gift"));
+        Assert.False(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop"));
+        Assert.Equal("关卡6", MainGame.Text("Canvas/RuqinCanvas/Down/开战/level"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ALostBattlePaysOneBone()
+    {
+        TestEngine.Fresh();
+        // Every fish of the line-up was put into the barrack.
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        Engine.Run(1.5f);
+        Assert.True(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop/content/failTitle"));
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Pop/settlePop/content/failBtn"));
+
+        Assert.Equal("1", MainGame.Text("Canvas/Top/boneBg/count"));
+        Assert.Equal(1, PlayerPrefs.GetInt("ruqinLevel", 1));
+        Assert.Equal(1, Units("Ruqin/Scene/EnemyFish"));
+        Assert.Empty(Engine.Exceptions);
+    }
+}
