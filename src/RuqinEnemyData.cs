@@ -20,13 +20,14 @@ public class RuqinEnemyData : MonoBehaviour
 
     /// <summary>
     /// Level L brings 1 + L/5 enemies of star L/20, drawn from the first 1 + L/10 kinds in the
-    /// order the player unlocks them. Slots fill the middle columns of the grid (rows of 7) first.
+    /// order the player unlocks them. Slots fill the middle column of the grid (rows of 5) first, then
+    /// the columns beside it.
     /// </summary>
     private void InitEnemyDic()
     {
         string[] names = { "咸鱼步兵", "咸鱼弓兵", "鱼刺客", "咸鱼炸弹兵", "咸鱼盾兵", "鱼法师", "巨型鱼", "自爆鱼",
             "投石鱼", "死灵法师", "鱼奶妈", "鱼骑士" };
-        int[] slots = { 3, 2, 4, 10, 9, 11, 17, 16, 18, 24, 23, 25, 1, 5, 8, 12, 15, 19, 22, 21, 6, 13, 20 };
+        int[] slots = { 3, 8, 13, 18, 23, 2, 7, 12, 17, 22, 4, 9, 14, 19, 24, 1, 6, 11, 16, 21, 5, 10, 15 };
         enemyDic = new List<List<string>>();
         for (int level = 1; level <= 110; level++)
         {
