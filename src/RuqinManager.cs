@@ -128,6 +128,8 @@ public class RuqinManager : MonoBehaviour
         UpdateBuyInfo();
         UpdatePkInfo(false);
         UpdateBarrackInfo();
+        UpdateFishBookInfo();
+        UpdateShopInfo();
         // The camera pose is saved again here, right before moving, so ExitRuqin returns to where
         // the camera actually was at entry and not to where it was at Init.
         SetCameraTempPos();

@@ -30,6 +30,23 @@ static class MainGame
         Engine.Step();
     }
 
+    /// <summary>A finger pressed on one object and released on another, each where the camera sees it.</summary>
+    public static void DragObject(string from, string to)
+    {
+        Input.PointerDown(Engine.ScreenPoint(Engine.FindPath(from)));
+        Engine.Step();
+        Input.PointerMove(Engine.ScreenPoint(Engine.FindPath(to)));
+        Engine.Step();
+        Input.PointerUp();
+        Engine.Step();
+    }
+
+    /// <summary>Runs frames until the object at path is shown, for at most that many seconds.</summary>
+    public static void RunUntilActive(string path, float seconds)
+    {
+        for (float t = 0; t < seconds && !Active(path); t += Engine.FrameTime) Engine.Step();
+    }
+
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 
     public static bool Active(string path) => Engine.FindPath(path).gameObject.activeInHierarchy;

@@ -315,6 +315,8 @@ public static partial class MainScene
                 int units = kind.squad ? squad[s] : 1;
                 for (int u = 0; u < units; u++)
                     Unit(variant.Node("unit" + u).At(u % 3 - 1, 0, u / 3 - 1), kind.unit, kind.weapon, kind.cape);
+                // Hidden until SetFishStar shows the one it uses (star 0 shows the first and hides no other).
+                variant.Inactive();
             }
             book.fishTrans[i] = fish;
         }

@@ -103,9 +103,11 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>Host: an object is UI when it or a parent holds a UnityEngine.UI component.</summary>
+        /// <summary>Host: an object is UI when it or a parent holds a UnityEngine.UI component, unless it has a
+        /// collider (a card that rays hit, laid out in the world).</summary>
         public static bool IsUI(Transform t)
         {
+            if (t.GetComponent<Collider>() != null) return false;
             for (; t != null; t = t.parent)
                 foreach (Component c in t.gameObject.components)
                     if (c.GetType().Namespace == "UnityEngine.UI") return true;
