@@ -7,7 +7,7 @@ public class DefenceTests
 {
     static Transform Cell(int i) => Engine.FindPath("Ruqin/Scene/Format/block0/cell" + i);
 
-    static Vector3 CellPoint(int i) => MainGame.ScreenOf(Cell(i));
+    static Vector3 CellPoint(int i) => Engine.ScreenPoint(Cell(i));
 
     static Transform FishOn(int i) => Cell(i).GetComponent<FormatCell>().fish;
 
@@ -145,7 +145,7 @@ public class DefenceTests
         Engine.Run(1.5f);
         Assert.Equal("3/100", MainGame.Text("Canvas/RuqinCanvas/Pop/barrackPop/Text"));
         Transform cards = Engine.FindPath("Canvas/RuqinCanvas/Pop/barrackPop/grid/Viewport/Content");
-        Vector3 Card(int slot) => MainGame.ScreenOf(cards.GetComponentsInChildren<BarrackCell>().First(c => c.barrackIndex == slot).transform);
+        Vector3 Card(int slot) => Engine.ScreenPoint(cards.GetComponentsInChildren<BarrackCell>().First(c => c.barrackIndex == slot).transform);
 
         MainGame.DragScreen(Card(0), CellPoint(0));
         Engine.Run(0.5f);

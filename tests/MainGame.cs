@@ -38,9 +38,6 @@ static class MainGame
         Engine.Run(2.5f);
     }
 
-    /// <summary>Where the main camera sees a world object.</summary>
-    public static Vector3 ScreenOf(Transform t) => Camera.main.WorldToScreenPoint(t.position);
-
     /// <summary>A finger held still on one screen point, then moved to another and released.</summary>
     public static void DragScreen(Vector3 from, Vector3 to)
     {
@@ -52,9 +49,19 @@ static class MainGame
         Engine.Step();
     }
 
+    /// <summary>A finger pressed on one object and released on another, each where the camera sees it.</summary>
+    public static void DragObject(string from, string to) =>
+        DragScreen(Engine.ScreenPoint(Engine.FindPath(from)), Engine.ScreenPoint(Engine.FindPath(to)));
+
     /// <summary>Whether a tip with that text floats on the canvas.</summary>
     public static bool Tip(string text) =>
         Engine.FindPath("Canvas").GetComponentsInChildren<UnityEngine.UI.Text>().Any(t => t.text == text);
+
+    /// <summary>Runs frames until the object at path is shown, for at most that many seconds.</summary>
+    public static void RunUntilActive(string path, float seconds)
+    {
+        for (float t = 0; t < seconds && !Active(path); t += Engine.FrameTime) Engine.Step();
+    }
 
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 
