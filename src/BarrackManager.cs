@@ -47,10 +47,9 @@ public class BarrackManager : MonoBehaviour
         ShowUnlockText(false);
     }
 
-    public void PutInFish(string fishInfo)
+    public bool PutInFish(string fishInfo)
     {
-        GenerateFish(fishInfo);
-        RuqinManager.Instance.UpdateBarrackInfo();
+        return GenerateFish(fishInfo);
     }
 
     /// <summary>

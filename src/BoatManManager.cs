@@ -195,10 +195,10 @@ public class BoatManManager : MonoBehaviour
                      double curCount = curCount_yh;
                      int chuanfuLevel = chuanfuLevel_yh;
                      double total = chuanfuCount[chuanfuLevel-1];
-                      // Asks only for the room left (capacity minus load); the station index is
-                      // curIndex - 2 because path slots 0 and 1 are the dock and the walk start,
-                      // so the first station is 0.
-                      double sum = BuildManager.Instance.OnBanyunPackage(total-curCount, (curIndex - 2));
+                      int build = 0;
+                      while (boatManPos.GetChild(build + 2).position != path[curIndex]) build++;
+                      // Asks only for the room left (capacity minus load) at that stop's building.
+                      double sum = BuildManager.Instance.OnBanyunPackage(total-curCount, build);
 
                       // Saved before the field is updated, so the stored load matches the counter
                       // on every pickup, not just at the end of a trip.

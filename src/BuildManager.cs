@@ -228,10 +228,8 @@ public class BuildManager : MonoBehaviour
 		yield return null;
 		Transform fishFood = build_jiagong.Find("FishFood");
 		Transform foodInitPos = build_jiagong.Find("FoodInitPos");
-		// The level is used directly as the index here, while the other tables use level - 1.
-		// jiagongMax must therefore have an entry at index banzhuanLevel.
 		int jiagongLevel = PlayerPrefs.GetInt("banzhuanLevel", 1);
-		double jiagongMax = this.jiagongMax[jiagongLevel];
+		double jiagongMax = this.jiagongMax[jiagongLevel - 1];
 		// Example: max 140 with 75 in stock gives floor(75 / 140 * 14) = 7 visible items.
 		int curFoodCount = Mathf.FloorToInt((float)(curCount / jiagongMax * 14.0));
 		int nextFoodCount = Mathf.FloorToInt((float)(nextCount / jiagongMax * 14.0));
@@ -543,6 +541,7 @@ public class BuildManager : MonoBehaviour
 			if (level < maxList[index].Length)
 			{
 				nextMaxText.text = Conversion.StringUnit(maxList[index][level]);
+				upgradeBtn.gameObject.SetActive(value: true);
 			}
 			else
 			{

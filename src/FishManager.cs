@@ -41,11 +41,11 @@ public class FishManager : MonoBehaviour
         //1红 2灰 3金 4透明 int沉鱼数量
         int gridCount = (int)(types[1] + types[2]);
         GenerateFish(gridCount);
-        UpdateFishSkin();
         ReFatFish();
 
         int fuluCount = PlayerPrefs.GetInt("fuluFishCount", 0);
         GenerateFuluFish(fuluCount);
+        UpdateFishSkin();
         ReFatFuluFish();
         StartCoroutine("SaveEatBoneCount");
     }
@@ -85,9 +85,7 @@ public class FishManager : MonoBehaviour
         int count = PlayerPrefs.GetInt("fuluFishCount", 0);
         for (int i = 1; i <= count; i++)
         {
-            // The string concatenation gives keys like "fishFat_" + i + "2000", for example
-            // "fishFat_12000". These are not the 2000 + i IDs passed to FishCell.Init.
-            float fat = PlayerPrefs.GetFloat("fishFat_" + i +2000, 1);
+            float fat = PlayerPrefs.GetFloat("fishFat_" + (2000 + i), 1);
             allFishFulu[i - 1].localScale = Vector3.one * fat;
         }
     }

@@ -1353,9 +1353,7 @@ public class FormatFish : MonoBehaviour
         Collider[] fs = Physics.OverlapSphere(transform.position, 0.11f);
         for (int i = 0; i < fs.Length; i++)
         {
-            // fs[i] is a Collider and this is a FormatFish, so this comparison is never equal and
-            // the fish's own collider also matches.
-            if (fs[i].GetComponent<FormatFish>() != null && fs[i] != this)
+            if (fs[i].GetComponent<FormatFish>() != null && fs[i].gameObject != gameObject)
             {
                 transform.position = fs[i].transform.position + Vector3.right * 1.1f * dir + new Vector3(0, 0, Random.Range(-1.1f, 1.1f));
                 return true;

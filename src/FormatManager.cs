@@ -161,8 +161,11 @@ public class FormatManager : MonoBehaviour
             {
                 string fishName = FishBookManager.Instance.GetRandUnlockFishName();
                 int fishStar = 1;
-                // The result is not checked, so the bones are spent even if the barrack is full.
-                BarrackManager.Instance.GenerateFish(fishName + "_" + fishStar);
+                if (!BarrackManager.Instance.GenerateFish(fishName + "_" + fishStar))
+                {
+                    MoneyManager.Instance.GetBone(price);
+                    return false;
+                }
                 if (PlayerPrefs.GetInt("barrackGuide", 0) == 0)
                 {
                     PlayerPrefs.SetInt("barrackGuide", 1);
@@ -906,17 +909,13 @@ public class FormatManager : MonoBehaviour
                 {
                     float height = -Screen.height * 1f / Screen.width * 375 + 750f * 1 / Screen.width * Screen.height * Input.mousePosition.y / Screen.height;
 
-                    // A drop below barrackPos stores the fish. The grid save is cleared before the
-                    // barrack takes the entry.
-                    if (height < barrackChangePos.localPosition.y)
+                    // A drop below barrackPos stores the fish if the barrack takes it.
+                    if (height < barrackChangePos.localPosition.y && BarrackManager.Instance.PutInFish(PlayerPrefs.GetString("formatInfo_" + downCell.formatIndex, "null_1")))
                     {
                         int index = downCell.formatIndex;
-                        string fishInfo = PlayerPrefs.GetString("formatInfo_" + index, "null_1");
                         PlayerPrefs.SetString("formatInfo_" + index, "null_1");
                         downCell.fish = null;
                         Destroy(downFish.gameObject);
-
-                        BarrackManager.Instance.PutInFish(fishInfo);
 
                         RuqinManager.Instance.UpdatePkInfo(false);
                     }

@@ -122,12 +122,7 @@ public class SeaweedCell : MonoBehaviour
                 }
 
             };
-            // Queues a wrapper that calls the current reviveAction when it runs, not the one set
-            // at queue time.
-            SeaweedManager.Instance.seaweedReviveList.Add(() =>
-            {
-                reviveAction();
-            });
+            SeaweedManager.Instance.seaweedReviveList.Add(reviveAction);
             if (time <= 0)
             {
                 SeaweedManager.Instance.reviveCount--;
@@ -209,10 +204,7 @@ public class SeaweedCell : MonoBehaviour
         {
             PlayerPrefs.SetFloat(index + "_scale", delaySaveScaleValue);
         };
-        SeaweedManager.Instance.seaweedSaveList.Add(() =>
-        {
-            saveAction();
-        });
+        SeaweedManager.Instance.seaweedSaveList.Add(saveAction);
     }
 
     bool inPersonEnter;

@@ -122,7 +122,7 @@ public class TimeManager : MonoBehaviour
             // seconds reports one online minute.
             if (AudioManager.Instance.CheckInBattle())
             {
-                battleTime += 1;
+                battleTime = PlayerPrefs.GetFloat("CurPlayBattleTime", 0) + 1;
                 PlayerPrefs.SetFloat("CurPlayBattleTime", battleTime);
                 if (battleTime % 60 == 0)
                 {
@@ -132,7 +132,7 @@ public class TimeManager : MonoBehaviour
             }
             else
             {
-                time += 1;
+                time = PlayerPrefs.GetFloat("CurPlayTime", 0) + 1;
                 PlayerPrefs.SetFloat("CurPlayTime", time);
                 if (time % 60 == 0)
                 {

@@ -41,6 +41,7 @@ public class WalkManManager : MonoBehaviour
         walkManPos = GameObject.Find("WalkManPos").transform;
         walkTop = GameObject.Find("Building").transform.Find("walkTop");
         UpdateBanzhuanLevel();
+        curCount_yh = ES3.Load<double>("banzhuanCurCount", 0);
         ResetPath();
 
         StartCoroutine("BanzhuanIe");
@@ -101,9 +102,9 @@ public class WalkManManager : MonoBehaviour
                 {
                     //传输
                     double curCount = curCount_yh;
-                    // curIndex - 1 is the stop's position among the building stops, not a fixed
-                    // building id.
-                    double remove = BuildManager.Instance.ChangeTranslate(true,curCount,curIndex-1);
+                    int build = 0;
+                    while (walkManPos.GetChild(build + 1).position != path[curIndex]) build++;
+                    double remove = BuildManager.Instance.ChangeTranslate(true,curCount,build);
                     double newValue;
                     if (remove > 0)
                     {
@@ -119,7 +120,7 @@ public class WalkManManager : MonoBehaviour
                     ES3.Save("banzhuanCurCount", curCount - newValue);
                     curCount_yh = curCount - newValue;
 
-                    UpdateBanzhuanInfo(2, curIndex - 1);
+                    UpdateBanzhuanInfo(2, build);
                     
                     yield return new WaitForSeconds(0.9f);
                 }
@@ -196,8 +197,7 @@ public class WalkManManager : MonoBehaviour
                             food.gameObject.SetActive(true);
                             food.eulerAngles = foodPos.GetChild(i).eulerAngles;
                             food.position = foodPos.GetChild(i).position;
-                            // Targets follow the order cishen, shaoyu, zhuyu and are indexed by
-                            // the stop position.
+                            // Targets follow the order cishen, shaoyu, zhuyu.
                             Vector3[] posAry = new Vector3[] { BuildManager.Instance.build_cishen.Find("pos").position, BuildManager.Instance.build_shaoyu.Find("pos").position, BuildManager.Instance.build_zhuyu.Find("pos").position };
                             food.DOJump(posAry[index], 7, 1, 0.8f).OnComplete(() => { Destroy(food.gameObject); });
                             food.DORotate(new Vector3(UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360), UnityEngine.Random.Range(0, 360)), 0.8f, RotateMode.Fast);

@@ -137,6 +137,30 @@ public class DefenceExtrasTests
     }
 
     [Fact]
+    public void TheTrainingWinsAdButtonWithNoAdLoadedSaysSo()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("guideIndex", 7);
+        PlayerPrefs.SetInt("咸鱼弓兵_unlock", 1);
+        MainGame.Start();
+        Click("Canvas/Top/train");
+        Click("Canvas/Pop/trainPop/content/scroll/view/content/trainCell(Clone)/enterBtn");
+        Click("Canvas/Pop/trainPop/content/levelPop/content/bg1/btn");
+        Engine.Run(1);
+        MainGame.DragObject("Canvas/TrainCanvas/fishGrid/trainBarrackCell(Clone)", "Ruqin/Scene/TrainFormat/slot4");
+        Click("Canvas/TrainCanvas/开战");
+        MainGame.RunUntilActive("Canvas/TrainCanvas/settlePop", 30);
+
+        // No ad loaded, as in the first frames after the start (the stand-in's loads never fail).
+        TTADManager.Instance.couldShow = false;
+        Click("Canvas/TrainCanvas/settlePop/content/btn/adBtn");
+        Assert.True(MainGame.Tip("广告未加载好"));
+        Assert.True(MainGame.Active("Canvas/TrainCanvas/settlePop"));
+        Assert.Equal("0", MainGame.Text("Canvas/Top/diamondBg/count"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheCheatKeysSkipALevelFillTheBarrackAndCatchAFish()
     {
         TestEngine.Fresh();

@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -90,6 +92,30 @@ public class DefenceTests
         Assert.Equal(50, PlayerPrefs.GetFloat("boneCount"));
         Assert.Equal("null_1", PlayerPrefs.GetString("barrackInfo_1", "null_1"));
         Assert.Equal(6, PlayerPrefs.GetInt("choukaFill"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFullBarrackRefusesABoughtOrADroppedFishAndBothAreKept()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetFloat("boneCount", 100);
+        for (int i = 0; i < 4; i++) PlayerPrefs.SetString("formatInfo_" + i, "咸鱼弓兵_1");
+        for (int i = 0; i < 100; i++) PlayerPrefs.SetString("barrackInfo_" + i, "咸鱼盾兵_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/抽卡/btn"));
+        Assert.True(MainGame.Tip("空间不足"));
+        Assert.Equal("100", MainGame.Text("Canvas/Top/boneBg/count"));
+        Assert.Equal(0, PlayerPrefs.GetInt("choukaFill"));
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/军营/btn"));
+        Engine.Run(1.5f);
+        MainGame.DragScreen(CellPoint(3), new Vector3(375, 300, 0));
+        Assert.Equal("咸鱼弓兵_1", PlayerPrefs.GetString("formatInfo_3"));
+        Assert.Equal(Cell(3).position, FishOn(3).position);
+        Assert.Equal(4, Engine.FindPath("Ruqin/Scene/SelfFish").childCount);
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -217,6 +243,22 @@ public class DefenceTests
         Assert.True(MainGame.Active("Canvas/Top/gift"));
         Assert.False(MainGame.Active("Canvas/RuqinCanvas/Pop/settlePop"));
         Assert.Equal("关卡6", MainGame.Text("Canvas/RuqinCanvas/Down/开战/level"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AtLevelTwentyThe刺客sDashAndTheBattleRunsOn()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        PlayerPrefs.SetInt("ruqinLevel", 20);
+        PlayerPrefs.SetString("formatInfo_0", "咸鱼步兵_3");
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        // The dash steps aside until the 刺客 stands clear of the other fish; frames that never end fail here.
+        Assert.True(Task.Run(() => Engine.Run(3)).Wait(TimeSpan.FromSeconds(60)));
         Assert.Empty(Engine.Exceptions);
     }
 

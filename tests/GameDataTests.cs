@@ -25,7 +25,7 @@ public class GameDataTests
             data.zhuyuXiaolv, data.zhuyuMax, data.zhuyuUpgradePrice, data.kaoyuXiaolv, data.kaoyuMax,
             data.kaoyuUpgradePrice, data.taskDiamond, data.taskParam,
         };
-        Assert.Equal(new[] { 20, 20, 21, 21, 21, 50, 6, 10, 10, 11, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 29, 29 },
+        Assert.Equal(new[] { 20, 20, 21, 21, 21, 50, 6, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 10, 29, 29 },
             tables.Select(t => t.Length));
         Assert.Equal(new double[] { 100, 100, 1, 10, 100, 10, 100, 50, 100, 500, 50, 100, 1, 50, 100, 20, 1000, 5000, 5, 250, 1000, 10, 100 },
             tables.Select(t => Convert.ToDouble(t.GetValue(0))));
