@@ -125,8 +125,9 @@ static class Program
         if (t.GetComponent<Animator>() is Animator anim && anim.LastTrigger != null) sb.Append(" animator=" + anim.LastTrigger);
         if (t.GetComponent<ParticleSystem>() is ParticleSystem ps && ps.isPlaying) sb.Append(" [playing]");
         if (t.GetComponent<Button>() is Button b && !b.interactable) sb.Append(" [not interactable]");
-        Vector3 p = t.position;
+        Vector3 p = t.position, s = t.localScale;
         sb.Append($" ({p.x:F1}, {p.y:F1}, {p.z:F1})");
+        if (s != Vector3.one) sb.Append($" scale ({s.x:F2}, {s.y:F2}, {s.z:F2})");
         Console.WriteLine(sb.ToString());
         foreach (Transform child in t.Cast<Transform>()) Show(child, depth + 1);
     }

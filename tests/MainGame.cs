@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 
 /// <summary>The main scene as the player program starts it: registered, loaded, its first frame run.</summary>
@@ -28,6 +30,25 @@ static class MainGame
         Engine.Run(seconds);
         Input.PointerUp();
         Engine.Step();
+    }
+
+    /// <summary>Runs that much game time thirty times faster than play (a second a frame).</summary>
+    public static void FastForward(float seconds)
+    {
+        Time.timeScale = 30;
+        Engine.Run(seconds / 30);
+        Time.timeScale = 1;
+    }
+
+    /// <summary>What the game printed (its logs and analytics events) while the action ran.</summary>
+    public static string Printed(Action action)
+    {
+        TextWriter was = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try { action(); }
+        finally { Console.SetOut(was); }
+        return printed.ToString();
     }
 
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;

@@ -1,7 +1,8 @@
 // Stand-in for the Unity player loop, driven by the host (the player program and the tests): scene
-// loading, the messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy,
-// OnApplicationQuit), coroutines, Invoke, delayed Destroy and fixed-step time. Its state is static, as
-// Unity's is. Exceptions thrown by the game's code are logged and the frame goes on, as in Unity.
+// loading, the messages (Awake, OnEnable, Start, also as a coroutine, FixedUpdate, Update, LateUpdate,
+// OnDisable, OnDestroy, OnApplicationQuit), coroutines, Invoke, delayed Destroy and fixed-step time. Its
+// state is static, as Unity's is. Exceptions thrown by the game's code are logged and the frame goes on,
+// as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -142,7 +143,7 @@ namespace UnityEngine
             {
                 if (!mb.isActiveAndEnabled || mb.destroyed) continue;
                 pendingStart.Remove(mb);
-                Send(mb, "Start");
+                if (Send(mb, "Start") is System.Collections.IEnumerator routine) mb.StartCoroutine(routine);
             }
             if (Time.deltaTime > 0)
             {
