@@ -23,7 +23,7 @@ static class Program
             return 1;
         }
         Engine.Step();
-        Console.WriteLine($"loaded scene {index} ({Engine.LoadedSceneName}); type a command (wait, click, press, move, release, key, show, quit)");
+        Console.WriteLine($"loaded scene {index} ({Engine.LoadedSceneName}); type a command (wait, click, press, move, release, type, key, show, quit)");
 
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
@@ -66,6 +66,12 @@ static class Program
                 Input.PointerUp();
                 Engine.Step();
                 Console.WriteLine("released");
+                break;
+            case "type":
+                string[] field = arg.Split(' ', 2);
+                string typed = field.Length > 1 ? field[1] : "";
+                Engine.FindPath(field[0]).GetComponent<InputField>().text = typed;
+                Console.WriteLine($"typed \"{typed}\" into {field[0]}");
                 break;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
@@ -124,6 +130,7 @@ static class Program
         if (t.GetComponent<Toggle>() is Toggle toggle) sb.Append(toggle.isOn ? " [on]" : " [off]");
         if (t.GetComponent<Animator>() is Animator anim && anim.LastTrigger != null) sb.Append(" animator=" + anim.LastTrigger);
         if (t.GetComponent<ParticleSystem>() is ParticleSystem ps && ps.isPlaying) sb.Append(" [playing]");
+        if (t.GetComponent<AudioSource>() is AudioSource a && a.isPlaying) sb.Append($" [sound {a.clip.name}{(a.mute ? ", muted" : "")}]");
         if (t.GetComponent<Button>() is Button b && !b.interactable) sb.Append(" [not interactable]");
         Vector3 p = t.position;
         sb.Append($" ({p.x:F1}, {p.y:F1}, {p.z:F1})");

@@ -387,6 +387,7 @@ public class BuildManager : MonoBehaviour
 				// gives 50.
 				translateCur[index] = xiaolvList[index][0] * 5.0;
 				UpdateTranslate(index);
+				TopManager.Instance.UpdateReward();
 				StartCoroutine(BuildWork(index));
 				// popCount is lowered after 0.1 seconds rather than at once, keeping the same
 				// click from reaching whatever lies behind the closing dialog.
@@ -479,6 +480,7 @@ public class BuildManager : MonoBehaviour
 				// Passing the same count twice redraws the package against the new, larger max
 				// without animating anything.
 				ChangePackage(translateCur[index], translateCur[index], index);
+				TopManager.Instance.UpdateReward();
 				TaskManager.Instance.UpdateTask();
 				TTADManager.Instance.BuildingUpgrade(name[index], curLevel + 1);
 				// The guide checks run from state 2 down to 1, so a single purchase advances the

@@ -42,6 +42,7 @@ public class TopManager : MonoBehaviour
         MoneyManager.Instance.UpdateBone();
         UpdateCount();
         UpdateFood();
+        UpdateReward();
 
         InitSetting();
     }

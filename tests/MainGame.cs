@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using UnityEngine;
 
 /// <summary>The main scene as the player program starts it: registered, loaded, its first frame run.</summary>
@@ -10,12 +12,22 @@ static class MainGame
         Engine.Step();
     }
 
-    /// <summary>Quits (saving) and starts the game again on the same save folder.</summary>
-    public static void Restart()
+    /// <summary>Quits (saving) and starts the game again on the same save folder, after changing the save if asked.</summary>
+    public static void Restart(Action changeSave = null)
     {
         Engine.Quit();
+        changeSave?.Invoke();
+        PlayerPrefs.Save();
         Engine.Reset();
         Start();
+    }
+
+    /// <summary>From now on, what the game prints (events, logs) goes to the returned writer.</summary>
+    public static StringWriter Listen()
+    {
+        var output = new StringWriter();
+        Console.SetOut(output);
+        return output;
     }
 
     /// <summary>A finger drag from the screen centre by (dx, dy) pixels, held for that long, then released.</summary>

@@ -142,7 +142,7 @@ namespace UnityEngine
             {
                 if (!mb.isActiveAndEnabled || mb.destroyed) continue;
                 pendingStart.Remove(mb);
-                Send(mb, "Start");
+                if (Send(mb, "Start") is System.Collections.IEnumerator start) mb.StartCoroutine(start);
             }
             if (Time.deltaTime > 0)
             {

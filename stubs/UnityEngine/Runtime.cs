@@ -11,6 +11,7 @@ namespace UnityEngine
     public static class Time
     {
         static float scale = 1;
+        static double now;
         public static float deltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
@@ -22,6 +23,7 @@ namespace UnityEngine
             scale = 1;
             deltaTime = 0;
             time = 0;
+            now = 0;
             realtimeSinceStartup = 0;
             frameCount = 0;
         }
@@ -30,7 +32,7 @@ namespace UnityEngine
         {
             frameCount++;
             deltaTime = Engine.FrameTime * scale;
-            time += deltaTime;
+            time = (float)(now += deltaTime);
             realtimeSinceStartup += Engine.FrameTime;
         }
     }
