@@ -13,10 +13,12 @@ static class MainGame
         Engine.Step();
     }
 
-    /// <summary>Quits (saving) and starts the game again on the same save folder.</summary>
-    public static void Restart()
+    /// <summary>Quits (saving) and starts the game again on the same save folder, after changing the save if asked.</summary>
+    public static void Restart(Action changeSave = null)
     {
         Engine.Quit();
+        changeSave?.Invoke();
+        PlayerPrefs.Save();
         Engine.Reset();
         Start();
     }
