@@ -23,8 +23,6 @@ namespace UnityEngine.EventSystems
             if (ui != null && ui.activeInHierarchy && (Vector3)eventData.position == Input.mousePosition)
                 raycastResults.Add(new RaycastResult { gameObject = ui });
         }
-
-        public bool IsPointerOverGameObject() => Input.PointerUI != null;
     }
 
     public class PointerEventData

@@ -41,7 +41,6 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.WriteLine("[log] " + message);
         public static void LogWarning(object message) => Console.WriteLine("[warning] " + message);
-        public static void LogError(object message) => Console.WriteLine("[error] " + message);
     }
 
     public enum RuntimePlatform { WindowsEditor, OSXEditor, LinuxEditor, Android, IPhonePlayer }
