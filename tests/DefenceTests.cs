@@ -247,7 +247,7 @@ public class DefenceTests
     }
 
     [Fact]
-    public void AtLevelTwentyThe刺客sDashAndTheBattleRunsOn()
+    public async Task AtLevelTwentyThe刺客sDashAndTheBattleRunsOn()
     {
         TestEngine.Fresh();
         PlayerPrefs.SetInt("ruqinInit", 1);
@@ -258,7 +258,8 @@ public class DefenceTests
 
         Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
         // The dash steps aside until the 刺客 stands clear of the other fish; frames that never end fail here.
-        Assert.True(Task.Run(() => Engine.Run(3)).Wait(TimeSpan.FromSeconds(60)));
+        Task frames = Task.Run(() => Engine.Run(3));
+        Assert.Same(frames, await Task.WhenAny(frames, Task.Delay(TimeSpan.FromSeconds(60))));
         Assert.Empty(Engine.Exceptions);
     }
 

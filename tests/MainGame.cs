@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 
@@ -11,10 +13,12 @@ static class MainGame
         Engine.Step();
     }
 
-    /// <summary>Quits (saving) and starts the game again on the same save folder.</summary>
-    public static void Restart()
+    /// <summary>Quits (saving) and starts the game again on the same save folder, after changing the save if asked.</summary>
+    public static void Restart(Action changeSave = null)
     {
         Engine.Quit();
+        changeSave?.Invoke();
+        PlayerPrefs.Save();
         Engine.Reset();
         Start();
     }
@@ -61,6 +65,25 @@ static class MainGame
     public static void RunUntilActive(string path, float seconds)
     {
         for (float t = 0; t < seconds && !Active(path); t += Engine.FrameTime) Engine.Step();
+    }
+
+    /// <summary>Runs that much game time thirty times faster than play (a second a frame).</summary>
+    public static void FastForward(float seconds)
+    {
+        Time.timeScale = 30;
+        Engine.Run(seconds / 30);
+        Time.timeScale = 1;
+    }
+
+    /// <summary>What the game printed (its logs and analytics events) while the action ran.</summary>
+    public static string Printed(Action action)
+    {
+        TextWriter was = Console.Out;
+        var printed = new StringWriter();
+        Console.SetOut(printed);
+        try { action(); }
+        finally { Console.SetOut(was); }
+        return printed.ToString();
     }
 
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
