@@ -49,7 +49,9 @@ public class BarrackManager : MonoBehaviour
 
     public bool PutInFish(string fishInfo)
     {
-        return GenerateFish(fishInfo);
+        bool put = GenerateFish(fishInfo);
+        RuqinManager.Instance.UpdateBarrackInfo();
+        return put;
     }
 
     /// <summary>
