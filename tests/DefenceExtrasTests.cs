@@ -8,8 +8,6 @@ public class DefenceExtrasTests
     const string Info = Book + "infoPop/content/";
     const string Down = "Canvas/RuqinCanvas/Down/";
 
-    static void Click(string path) => Assert.True(Engine.Click(Engine.FindPath(path)), path);
-
     static int GuideStep() => PlayerPrefs.GetInt("ruqinGuideIndex", 0);
 
     [Fact]
@@ -23,7 +21,7 @@ public class DefenceExtrasTests
         Vector3 shore = RuqinManager.Instance.ruqinTrans.Find("personEnterPos").position;
 
         BuildManager.Instance.OpenRuqinUnlock();
-        Click("Canvas/Pop/ruqinUnlock/content/unlockBtn");
+        MainGame.Click("Canvas/Pop/ruqinUnlock/content/unlockBtn");
         Assert.Equal(1, GuideStep());
         Assert.True(MainGame.Active("GuideParent/ruqinGuide1"));
 
@@ -34,13 +32,13 @@ public class DefenceExtrasTests
         Assert.True(MainGame.Active(Down + "开战/finger"));
         Assert.False(MainGame.Active(Down + "抽卡"));
 
-        Click(Down + "开战");
+        MainGame.Click(Down + "开战");
         MainGame.RunUntilActive("Canvas/RuqinCanvas/Pop/settlePop", 30);
-        Click("Canvas/RuqinCanvas/Pop/settlePop/content/btn/claimBtn");
+        MainGame.Click("Canvas/RuqinCanvas/Pop/settlePop/content/btn/claimBtn");
         Assert.Equal(3, GuideStep());
         Assert.True(MainGame.Active("Canvas/RuqinCanvas/Top/backBtn/finger"));
 
-        Click("Canvas/RuqinCanvas/Top/backBtn");
+        MainGame.Click("Canvas/RuqinCanvas/Top/backBtn");
         Engine.Run(4);
         Assert.Equal(4, GuideStep());
         Assert.True(MainGame.Active("GuideParent/ruqinGuide2"));
@@ -57,7 +55,7 @@ public class DefenceExtrasTests
         Assert.Equal(6, GuideStep());
         Assert.True(MainGame.Active(Down + "抽卡/finger"));
 
-        Click(Down + "抽卡/btn");
+        MainGame.Click(Down + "抽卡/btn");
         Assert.Equal(7, GuideStep());
         Assert.True(MainGame.Active("Canvas/RuqinCanvas/mergeFinger"));
 
@@ -85,47 +83,51 @@ public class DefenceExtrasTests
         Assert.Equal("(2/15)", MainGame.Text(Book + "title/percent"));
         Assert.Equal(15, Engine.FindPath(Book + "view/viewport/content").childCount);
 
-        Click(Book + "view/viewport/content/cell1/btn");
+        MainGame.Click(Book + "view/viewport/content/cell1/btn");
         Assert.Equal("咸鱼弓兵", MainGame.Text(Info + "title/Text"));
         Assert.Equal("800", MainGame.Text(Info + "infoBg/healthBg/count"));
-        Click(Info + "next");
+        MainGame.Click(Info + "next");
         Assert.Equal("450", MainGame.Text(Info + "infoBg/healthBg/count"));
         Assert.Equal("5", MainGame.Text(Info + "infoBg/numberBg/count"));
         Assert.True(MainGame.Active(Info + "barrackCell/star/star1"));
-        Click(Info + "pre");
+        MainGame.Click(Info + "pre");
         Assert.Equal("800", MainGame.Text(Info + "infoBg/healthBg/count"));
 
-        Click(Info + "diamond/claimBtn");
-        Click(Info + "backBtn");
-        Click(Book + "view/viewport/content/cell1/btn");
+        MainGame.Click(Info + "diamond/claimBtn");
+        MainGame.Click(Info + "backBtn");
+        MainGame.Click(Book + "view/viewport/content/cell1/btn");
         Assert.False(MainGame.Active(Info + "diamond"));
         Assert.False(MainGame.Active(Book + "view/viewport/content/cell1/tag"));
         Assert.Equal("5", MainGame.Text("Canvas/Top/diamondBg/count"));
         Assert.Empty(Engine.Exceptions);
     }
 
-    [Fact]
-    public void ATrainingWinMarksTheStagePaysFiveDiamondsAndWipesBackToThePond()
+    // From the top bar's train button: 咸鱼步兵's row, its basic stage (one card against a lone
+    // archer), the card on a slot, the fight to its settle.
+    static void FightTheFirstTrainingStage()
     {
         TestEngine.Fresh();
         PlayerPrefs.SetInt("guideIndex", 7);
         PlayerPrefs.SetInt("咸鱼弓兵_unlock", 1);
         MainGame.Start();
-
-        Click("Canvas/Top/train");
-        // The first row is 咸鱼步兵's; its basic stage fields one card against a lone archer.
-        Click("Canvas/Pop/trainPop/content/scroll/view/content/trainCell(Clone)/enterBtn");
-        Click("Canvas/Pop/trainPop/content/levelPop/content/bg1/btn");
+        MainGame.Click("Canvas/Top/train");
+        MainGame.Click("Canvas/Pop/trainPop/content/scroll/view/content/trainCell(Clone)/enterBtn");
+        MainGame.Click("Canvas/Pop/trainPop/content/levelPop/content/bg1/btn");
         Engine.Run(1);
         Assert.True(MainGame.Active("Canvas/TrainCanvas"));
         MainGame.DragObject("Canvas/TrainCanvas/fishGrid/trainBarrackCell(Clone)", "Ruqin/Scene/TrainFormat/slot4");
         Assert.Equal(0, Engine.FindPath("Canvas/TrainCanvas/fishGrid").childCount);
-
-        Click("Canvas/TrainCanvas/开战");
+        MainGame.Click("Canvas/TrainCanvas/开战");
         MainGame.RunUntilActive("Canvas/TrainCanvas/settlePop", 30);
+    }
+
+    [Fact]
+    public void ATrainingWinMarksTheStagePaysFiveDiamondsAndWipesBackToThePond()
+    {
+        FightTheFirstTrainingStage();
         Assert.True(MainGame.Active("Canvas/TrainCanvas/settlePop/content/winTitle"));
         Assert.Equal("钻石x5", MainGame.Text("Canvas/TrainCanvas/settlePop/content/reward/win/count"));
-        Click("Canvas/TrainCanvas/settlePop/content/btn/claimBtn");
+        MainGame.Click("Canvas/TrainCanvas/settlePop/content/btn/claimBtn");
         Assert.Equal(1, PlayerPrefs.GetInt("咸鱼步兵_train1"));
         Assert.Equal("5", MainGame.Text("Canvas/Top/diamondBg/count"));
 
@@ -139,21 +141,11 @@ public class DefenceExtrasTests
     [Fact]
     public void TheTrainingWinsAdButtonWithNoAdLoadedSaysSo()
     {
-        TestEngine.Fresh();
-        PlayerPrefs.SetInt("guideIndex", 7);
-        PlayerPrefs.SetInt("咸鱼弓兵_unlock", 1);
-        MainGame.Start();
-        Click("Canvas/Top/train");
-        Click("Canvas/Pop/trainPop/content/scroll/view/content/trainCell(Clone)/enterBtn");
-        Click("Canvas/Pop/trainPop/content/levelPop/content/bg1/btn");
-        Engine.Run(1);
-        MainGame.DragObject("Canvas/TrainCanvas/fishGrid/trainBarrackCell(Clone)", "Ruqin/Scene/TrainFormat/slot4");
-        Click("Canvas/TrainCanvas/开战");
-        MainGame.RunUntilActive("Canvas/TrainCanvas/settlePop", 30);
+        FightTheFirstTrainingStage();
 
         // No ad loaded, as in the first frames after the start (the stand-in's loads never fail).
         TTADManager.Instance.couldShow = false;
-        Click("Canvas/TrainCanvas/settlePop/content/btn/adBtn");
+        MainGame.Click("Canvas/TrainCanvas/settlePop/content/btn/adBtn");
         Assert.True(MainGame.Tip("广告未加载好"));
         Assert.True(MainGame.Active("Canvas/TrainCanvas/settlePop"));
         Assert.Equal("0", MainGame.Text("Canvas/Top/diamondBg/count"));
@@ -193,10 +185,10 @@ public class DefenceExtrasTests
         RuqinManager.Instance.EnterRuqin();
         Engine.Run(2.5f);
 
-        Click(Down + "图鉴/btn");
+        MainGame.Click(Down + "图鉴/btn");
         Assert.True(MainGame.Active("Canvas/Pop/fishBookPop"));
-        Click(Book + "backBtn");
-        Click(Down + "商店/btn");
+        MainGame.Click(Book + "backBtn");
+        MainGame.Click(Down + "商店/btn");
         Assert.True(MainGame.Active("Canvas/Pop/ShopPop"));
         Assert.Empty(Engine.Exceptions);
     }

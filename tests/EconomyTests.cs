@@ -9,8 +9,6 @@ using Xunit;
 /// the offline reward, the tutorial, the cheats and the play-time events.</summary>
 public class EconomyTests
 {
-    static void Click(string path) => Assert.True(Engine.Click(Engine.FindPath(path)), path);
-
     // One rewarded ad for that placement: asked for, shown and ended once each, so its handler ran once.
     static void AssertOneAd(string printed, string position)
     {
@@ -24,9 +22,9 @@ public class EconomyTests
         TestEngine.Fresh();
         MainGame.Start();
 
-        Click("Canvas/Down/buff/exp");
+        MainGame.Click("Canvas/Down/buff/exp");
         Assert.True(MainGame.Active("Canvas/Pop/UiBuffPop/content/contentImage/exp"));
-        Click("Canvas/Pop/UiBuffPop/content/freeBtn");
+        MainGame.Click("Canvas/Pop/UiBuffPop/content/freeBtn");
         Engine.Run(1.1f);
         Assert.Equal("09:59", MainGame.Text("Canvas/Down/buff/exp/time"));
 
@@ -36,9 +34,9 @@ public class EconomyTests
         Assert.True(eaten > 0);
         Assert.Equal(2f * eaten / 100, Engine.FindPath("Canvas/Top/levelBg/fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 4);
 
-        Click("Canvas/Down/buff/exp");
+        MainGame.Click("Canvas/Down/buff/exp");
         Assert.False(MainGame.Active("Canvas/Pop/UiBuffPop/content/freeBtn"));
-        AssertOneAd(MainGame.Printed(() => Click("Canvas/Pop/UiBuffPop/content/adBtn")), "Buff_exp");
+        AssertOneAd(MainGame.Printed(() => MainGame.Click("Canvas/Pop/UiBuffPop/content/adBtn")), "Buff_exp");
         Assert.Equal(600, PlayerPrefs.GetInt("buffTime_exp"));
         Assert.False(MainGame.Active("Canvas/Pop/UiBuffPop"));
         Assert.Empty(Engine.Exceptions);
@@ -63,7 +61,7 @@ public class EconomyTests
         Engine.Run(0.2f);
         Assert.True(MainGame.Active("Canvas/Pop/WaterBuffPop/content/contentImage/woniu"));
 
-        Click("Canvas/Pop/WaterBuffPop/content/freeBtn");
+        MainGame.Click("Canvas/Pop/WaterBuffPop/content/freeBtn");
         Assert.Equal("05:00", MainGame.Text("Canvas/Top/buff/woniu/time"));
         Assert.True(pickup == null);
         Assert.Empty(Engine.Exceptions);
@@ -76,16 +74,16 @@ public class EconomyTests
         MainGame.Start();
         MainGame.Drag(-200, 50, 2.25f);
 
-        Click("Canvas/Pop/guanli/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
         Assert.Equal("0", MainGame.Text("Canvas/Top/goldBg/count"));
         Assert.Equal(1, PlayerPrefs.GetInt("fishCount", 1));
         Assert.Equal("立即获得金币+" + Conversion.StringUnit(3000d), MainGame.Text("Canvas/Pop/MoneyPop/content/reward"));
 
-        AssertOneAd(MainGame.Printed(() => Click("Canvas/Pop/MoneyPop/content/adBtn")), "金币补足");
+        AssertOneAd(MainGame.Printed(() => MainGame.Click("Canvas/Pop/MoneyPop/content/adBtn")), "金币补足");
         Assert.Equal(Conversion.StringUnit(3000d), MainGame.Text("Canvas/Top/goldBg/count"));
         Assert.False(MainGame.Active("Canvas/Pop/MoneyPop"));
 
-        Click("Canvas/Pop/guanli/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
         Assert.Equal(Conversion.StringUnit(2990d), MainGame.Text("Canvas/Top/goldBg/count"));
         Assert.Equal(2, PlayerPrefs.GetInt("fishCount", 1));
         Assert.Empty(Engine.Exceptions);
@@ -104,17 +102,17 @@ public class EconomyTests
         Engine.Run(2.5f);
         const string buy = "Canvas/RuqinCanvas/Down/抽卡/btn";
 
-        Click(buy);
+        MainGame.Click(buy);
         Assert.Equal("0", MainGame.Text("Canvas/Top/boneBg/count"));
         Assert.Equal("null_1", PlayerPrefs.GetString("formatInfo_1", "null_1"));
         Assert.Equal("今日剩余领取次数:3", MainGame.Text("Canvas/Pop/BonePop/content/remain"));
 
-        AssertOneAd(MainGame.Printed(() => Click("Canvas/Pop/BonePop/content/adBtn")), "鱼骨补足");
+        AssertOneAd(MainGame.Printed(() => MainGame.Click("Canvas/Pop/BonePop/content/adBtn")), "鱼骨补足");
         Assert.Equal("600", MainGame.Text("Canvas/Top/boneBg/count"));
         Assert.Equal(2, PlayerPrefs.GetInt("boneRemainCount"));
         Assert.False(MainGame.Active("Canvas/Pop/BonePop"));
 
-        Click(buy);
+        MainGame.Click(buy);
         Assert.Equal("500", MainGame.Text("Canvas/Top/boneBg/count"));
         Assert.NotEqual("null_1", PlayerPrefs.GetString("formatInfo_1", "null_1"));
         Assert.Empty(Engine.Exceptions);
@@ -128,11 +126,11 @@ public class EconomyTests
         const string pop = "Canvas/Pop/SettingPop/content/";
         AudioSource[] Sounds() => Engine.FindPath("Managers").GetComponentsInChildren<AudioSource>();
 
-        Click("Canvas/Top/setting");
-        Click(pop + "music/Button");
-        Click(pop + "haptic/Button");
+        MainGame.Click("Canvas/Top/setting");
+        MainGame.Click(pop + "music/Button");
+        MainGame.Click(pop + "haptic/Button");
         int vibrations = Handheld.VibrateCount, sounds = Sounds().Length;
-        Click(pop + "back");
+        MainGame.Click(pop + "back");
         Assert.Equal(vibrations, Handheld.VibrateCount);
         Assert.Equal(sounds, Sounds().Length);
 
@@ -143,10 +141,10 @@ public class EconomyTests
             Assert.True(Engine.FindPath(pop + s + "/close").gameObject.activeSelf);
         }
         Assert.True(Assert.Single(Sounds()).mute);
-        Click("Canvas/Top/setting");
-        Click(pop + "haptic/Button");
+        MainGame.Click("Canvas/Top/setting");
+        MainGame.Click(pop + "haptic/Button");
         Assert.Equal(1, PlayerPrefs.GetInt("haptic"));
-        Click(pop + "back");
+        MainGame.Click(pop + "back");
         Assert.Equal(1, Handheld.VibrateCount - vibrations);
         Assert.Empty(Engine.Exceptions);
     }
@@ -164,12 +162,12 @@ public class EconomyTests
         Assert.Equal("x10", MainGame.Text("Canvas/Down/task/reward"));
         Assert.True(MainGame.Active("Canvas/Down/task/claim"));
 
-        Click("Canvas/Down/task/fill");
+        MainGame.Click("Canvas/Down/task/fill");
         Engine.Run(0.2f);
         Assert.Equal("10", MainGame.Text("Canvas/Top/diamondBg/count"));
         Assert.Equal("鱼群数量达到(1/5)", MainGame.Text("Canvas/Down/task/content"));
         Assert.False(MainGame.Active("Canvas/Down/task/claim"));
-        Click("Canvas/Down/task/fill");
+        MainGame.Click("Canvas/Down/task/fill");
         Assert.Equal("10", MainGame.Text("Canvas/Top/diamondBg/count"));
         Assert.Empty(Engine.Exceptions);
     }
@@ -185,11 +183,11 @@ public class EconomyTests
         // One fish: 100 meat a fish, /10 * 15 * 10 minutes / 5.
         Assert.StartsWith("00:10:", MainGame.Text("Canvas/Pop/OfflinePop/content/offlineTime"));
         Assert.Equal("300", MainGame.Text("Canvas/Pop/OfflinePop/content/reward"));
-        Click("Canvas/Pop/OfflinePop/content/backBtn");
+        MainGame.Click("Canvas/Pop/OfflinePop/content/backBtn");
         Assert.Equal("300", MainGame.Text("Canvas/Top/goldBg/count"));
 
         MainGame.Restart(TenMinutesAgo);
-        AssertOneAd(MainGame.Printed(() => Click("Canvas/Pop/OfflinePop/content/adBtn")), "双倍离线");
+        AssertOneAd(MainGame.Printed(() => MainGame.Click("Canvas/Pop/OfflinePop/content/adBtn")), "双倍离线");
         Assert.Equal("900", MainGame.Text("Canvas/Top/goldBg/count"));
         Assert.False(MainGame.Active("Canvas/Pop/OfflinePop"));
         Assert.Empty(Engine.Exceptions);
@@ -212,14 +210,14 @@ public class EconomyTests
         Assert.Equal(6, PlayerPrefs.GetInt("guideIndex"));
         Assert.True(MainGame.Active("Canvas/Guide/guide6"));
         MainGame.Drag(200, 0, 0.85f);
-        Click("Canvas/Pop/buildUnlock/content/unlockBtn");
+        MainGame.Click("Canvas/Pop/buildUnlock/content/unlockBtn");
         Assert.Equal(7, PlayerPrefs.GetInt("guideIndex"));
         Assert.False(MainGame.Active("Canvas/Guide/guide6"));
         // The income shows on the top bar: rate 1 (2 at level 2) every 5 s, times 15, a minute.
         Assert.Equal("180/m", MainGame.Text("Canvas/Top/goldBg/reward/count"));
         Engine.Run(0.2f);
         MainGame.Drag(0, 0, 0);
-        Click("Canvas/Pop/buildUpgrade/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/buildUpgrade/content/upgradeBtn");
         Assert.Equal("360/m", MainGame.Text("Canvas/Top/goldBg/reward/count"));
         MainGame.Restart();
         Assert.Equal("360/m", MainGame.Text("Canvas/Top/goldBg/reward/count"));
@@ -232,28 +230,28 @@ public class EconomyTests
         TestEngine.Fresh();
         MainGame.Start();
         const string cheat = "Canvas/Cheat/";
-        Click(cheat + "gold");
-        Click(cheat + "diamond");
-        Click(cheat + "bone");
+        MainGame.Click(cheat + "gold");
+        MainGame.Click(cheat + "diamond");
+        MainGame.Click(cheat + "bone");
         Assert.Equal(Conversion.StringUnit(1e8), MainGame.Text("Canvas/Top/goldBg/count"));
         Assert.Equal(Conversion.StringUnit(1000d), MainGame.Text("Canvas/Top/diamondBg/count"));
         Assert.Equal(Conversion.StringUnit(2000d), MainGame.Text("Canvas/Top/boneBg/count"));
 
-        Click(cheat + "yutangDown");
+        MainGame.Click(cheat + "yutangDown");
         Assert.Equal("1", MainGame.Text("Canvas/Top/levelBg/level"));
-        Click(cheat + "yutangUp");
+        MainGame.Click(cheat + "yutangUp");
         Assert.Equal("2", MainGame.Text("Canvas/Top/levelBg/level"));
-        Click(cheat + "yutangDown");
+        MainGame.Click(cheat + "yutangDown");
         Assert.Equal(1, PlayerPrefs.GetInt("yutangLevel"));
         Transform clump = Engine.FindPath("SeaweedParent").GetChild(0);
-        Click(cheat + "shuicao");
+        MainGame.Click(cheat + "shuicao");
         Assert.True(clump == null);
 
         Engine.FindPath(cheat + "input").GetComponent<UnityEngine.UI.InputField>().text = "x";
-        Click(cheat + "level");
+        MainGame.Click(cheat + "level");
         Assert.Equal(1, PlayerPrefs.GetInt("ruqinLevel", 1));
         Engine.FindPath(cheat + "input").GetComponent<UnityEngine.UI.InputField>().text = "4";
-        Click(cheat + "level");
+        MainGame.Click(cheat + "level");
         Assert.Equal(4, PlayerPrefs.GetInt("ruqinLevel"));
 
         Input.PressKey(KeyCode.F);

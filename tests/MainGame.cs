@@ -86,6 +86,9 @@ static class MainGame
         return printed.ToString();
     }
 
+    /// <summary>Presses the button at path; it must be active and interactable.</summary>
+    public static void Click(string path) => Xunit.Assert.True(Engine.Click(Engine.FindPath(path)), path);
+
     public static string Text(string path) => Engine.FindPath(path).GetComponent<UnityEngine.UI.Text>().text;
 
     public static bool Active(string path) => Engine.FindPath(path).gameObject.activeInHierarchy;

@@ -8,8 +8,6 @@ using Xunit;
 /// <summary>The pond and economy jobs, played through the main scene as a player does.</summary>
 public class PondTests
 {
-    static void Click(string path) => Assert.True(Engine.Click(Engine.FindPath(path)), path);
-
     static string TextMesh(string path) => Engine.FindPath(path).GetComponent<TextMesh>().text;
 
     static double Gold => ES3.Load("goldCount", 0d);
@@ -29,8 +27,8 @@ public class PondTests
             MainGame.Start();
             if (cuishu)
             {
-                Click("Canvas/Down/buff/cuishu");
-                Click("Canvas/Pop/UiBuffPop/content/freeBtn");
+                MainGame.Click("Canvas/Down/buff/cuishu");
+                MainGame.Click("Canvas/Pop/UiBuffPop/content/freeBtn");
                 Engine.Run(0.2f);
             }
             Transform fish = FishManager.Instance.allFish[0];
@@ -102,9 +100,9 @@ public class PondTests
         Transform seaweed = Engine.FindPath("SeaweedParent");
         Transform oldClump = seaweed.GetChild(0);
 
-        Click("Canvas/Top/levelBg/upgrade");
+        MainGame.Click("Canvas/Top/levelBg/upgrade");
         Assert.False(MainGame.Active("Canvas/Pop/yutangUpgrade/content/require2"));
-        Click("Canvas/Pop/yutangUpgrade/content/adBtn");
+        MainGame.Click("Canvas/Pop/yutangUpgrade/content/adBtn");
 
         Assert.Equal(2, PlayerPrefs.GetInt("yutangLevel"));
         Assert.Equal(0, PlayerPrefs.GetFloat("yutangExp"));
@@ -120,7 +118,7 @@ public class PondTests
         // The pop's ad pays nine times more, once.
         string printed = MainGame.Printed(() =>
         {
-            Click("Canvas/Pop/yutang/content/adBtn");
+            MainGame.Click("Canvas/Pop/yutang/content/adBtn");
             Engine.Run(0.5f);
         });
         Assert.Equal(reward * 10, PlayerPrefs.GetFloat("diamondCount"));
@@ -130,9 +128,9 @@ public class PondTests
 
         // Level 2 needs ten cleared defence stages.
         YutangManager.Instance.AddExp(GameData.Instance.yutangUpgradeExp[1]);
-        Click("Canvas/Top/levelBg/upgrade");
+        MainGame.Click("Canvas/Top/levelBg/upgrade");
         Assert.True(MainGame.Active("Canvas/Pop/yutangUpgrade/content/require2/undone"));
-        Click("Canvas/Pop/yutangUpgrade/content/adBtn");
+        MainGame.Click("Canvas/Pop/yutangUpgrade/content/adBtn");
         Assert.Equal("条件不满足", MainGame.Text("Canvas/tip(Clone)/Text"));
         Assert.Equal(2, PlayerPrefs.GetInt("yutangLevel"));
         Assert.Empty(Engine.Exceptions);
@@ -195,7 +193,7 @@ public class PondTests
         MoneyManager.Instance.GetMoney(price);
 
         MainGame.Drag(-200, 50, 2.25f);
-        Click("Canvas/Pop/guanli/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
         Assert.Equal(2, PlayerPrefs.GetInt("fishCount"));
         Assert.Equal(2, FishManager.Instance.allFish.Count);
         Assert.Equal(2, Engine.FindPath("FlockBox").childCount);
@@ -203,7 +201,7 @@ public class PondTests
         Assert.Equal("0", MainGame.Text("Canvas/Top/goldBg/count"));
 
         // Without the gold for the next one.
-        Click("Canvas/Pop/guanli/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
         Assert.Equal("金币不足!", MainGame.Text("Canvas/tip(Clone)/Text"));
         Assert.True(MainGame.Active("Canvas/Pop/MoneyPop"));
         Assert.Equal(2, PlayerPrefs.GetInt("fishCount"));
@@ -277,7 +275,7 @@ public class PondTests
 
         // 刺身 lies 10 to the left and 10 ahead.
         MainGame.Drag(-100, 100, 0.79f);
-        Click("Canvas/Pop/buildUnlock/content/unlockBtn");
+        MainGame.Click("Canvas/Pop/buildUnlock/content/unlockBtn");
         Assert.Equal(1, PlayerPrefs.GetInt("cishenLevel"));
         Assert.Equal(9950, Gold);
         Assert.False(MainGame.Active("Building/刺身/Not_Unlock"));
@@ -293,8 +291,8 @@ public class PondTests
 
         // The ice buff halves the cycle from the next one on: 3 at 10 s, 2 at 12.5 s.
         BuffManager.Instance.ShowBuffGuide("ice");
-        Click("Canvas/Down/buff/ice");
-        Click("Canvas/Pop/UiBuffPop/content/freeBtn");
+        MainGame.Click("Canvas/Down/buff/ice");
+        MainGame.Click("Canvas/Pop/UiBuffPop/content/freeBtn");
         MainGame.FastForward(7);
         Assert.Equal("2", TextMesh(translate + "cur"));
         Assert.Equal("360/分", TextMesh("Building/刺身/Go/info/reward"));
@@ -302,17 +300,17 @@ public class PondTests
         // Off the pad and back: the upgrade dialog.
         MainGame.Drag(100, 0, 0.5f);
         MainGame.Drag(-100, 0, 0.5f);
-        Click("Canvas/Pop/buildUpgrade/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/buildUpgrade/content/upgradeBtn");
         Assert.Equal(2, PlayerPrefs.GetInt("cishenLevel"));
         Assert.Equal("lv.2", MainGame.Text("Canvas/Pop/buildUpgrade/content/bg1/level"));
         Assert.Equal(9850, Gold);
-        Click("Canvas/Pop/buildUpgrade/content/backBtn");
+        MainGame.Click("Canvas/Pop/buildUpgrade/content/backBtn");
         Engine.Run(0.2f);
 
         // On to 码头, 45 to the right: the boatman first, as the guide asks, then the worker.
         MainGame.Drag(100, 0, 2.5f);
-        Click("Canvas/Pop/personUpgrade/content/bg2/upgradeBtn");
-        Click("Canvas/Pop/personUpgrade/content/bg1/upgradeBtn");
+        MainGame.Click("Canvas/Pop/personUpgrade/content/bg2/upgradeBtn");
+        MainGame.Click("Canvas/Pop/personUpgrade/content/bg1/upgradeBtn");
         Assert.Equal(2, PlayerPrefs.GetInt("chuanfuLevel"));
         Assert.Equal(2, PlayerPrefs.GetInt("banzhuanLevel"));
         Assert.Equal("lv.2", MainGame.Text("Canvas/Pop/personUpgrade/content/bg1/level"));
@@ -332,7 +330,7 @@ public class PondTests
         // 刺身 lies 10 to the left and 10 ahead; 烤鱼 15 to the right of it.
         MainGame.Drag(-100, 100, 0.79f);
         Assert.False(MainGame.Active("Canvas/Pop/buildUpgrade/content/upgradeBtn"));
-        Click("Canvas/Pop/buildUpgrade/content/backBtn");
+        MainGame.Click("Canvas/Pop/buildUpgrade/content/backBtn");
         Engine.Run(0.2f);
         MainGame.Drag(100, 0, 0.83f);
         Assert.Equal("炭烤烧鱼", MainGame.Text("Canvas/Pop/buildUpgrade/content/title/title"));
@@ -358,43 +356,43 @@ public class PondTests
         // 高级卡包: an ad, one card.
         string printed = MainGame.Printed(() =>
         {
-            Click(shop + "卡包/高级卡包/adBtn");
+            MainGame.Click(shop + "卡包/高级卡包/adBtn");
             Engine.Run(1.5f);
         });
         Assert.Equal(1, Events(printed, "gt_ad_button_click"));
         Assert.Equal(1, Events(printed, "gt_ad_show"));
         Assert.Equal(4, PlayerPrefs.GetInt("freePackageCount"));
         Assert.Equal("今日剩余可领取次数:4", MainGame.Text(shop + "卡包/高级卡包/remain"));
-        Click(shop + "adPop/content/cell/cell0/btn");
+        MainGame.Click(shop + "adPop/content/cell/cell0/btn");
         Engine.Run(1);
         string card = MainGame.Text(shop + "adPop/content/cell/cell0/nameBg/Text");
         Assert.NotEqual("", card);
-        Click(shop + "adPop/content/claimBtn");
+        MainGame.Click(shop + "adPop/content/claimBtn");
         Assert.Equal(card, MainGame.Text("Canvas/Pop/GetFishPop/content/title/Text"));
         Assert.StartsWith(card + "_", PlayerPrefs.GetString("formatInfo_1"));
-        Click("Canvas/Pop/GetFishPop/content/claimBtn");
+        MainGame.Click("Canvas/Pop/GetFishPop/content/claimBtn");
 
         // 史诗卡包: 100 diamonds, three cards turned, one picked.
-        Click(shop + "卡包/史诗卡包/Btn");
+        MainGame.Click(shop + "卡包/史诗卡包/Btn");
         Assert.Equal(50, PlayerPrefs.GetFloat("diamondCount"));
         Engine.Run(1.2f);
-        for (int i = 0; i < 3; i++) Click(shop + "diamondPop/content/cell/cell" + i + "/btn");
+        for (int i = 0; i < 3; i++) MainGame.Click(shop + "diamondPop/content/cell/cell" + i + "/btn");
         Engine.Run(1);
-        Click(shop + "diamondPop/content/cell/cell2/btn");
+        MainGame.Click(shop + "diamondPop/content/cell/cell2/btn");
         card = MainGame.Text(shop + "diamondPop/content/cell/cell2/nameBg/Text");
-        Click(shop + "diamondPop/content/claimBtn");
+        MainGame.Click(shop + "diamondPop/content/claimBtn");
         Assert.StartsWith(card + "_", PlayerPrefs.GetString("formatInfo_2"));
-        Click("Canvas/Pop/GetFishPop/content/claimBtn");
+        MainGame.Click("Canvas/Pop/GetFishPop/content/claimBtn");
 
         // Without 100 diamonds nothing is spent.
-        Click(shop + "卡包/史诗卡包/Btn");
+        MainGame.Click(shop + "卡包/史诗卡包/Btn");
         Assert.Equal("钻石不足", MainGame.Text("Canvas/tip(Clone)/Text"));
         Assert.Equal(50, PlayerPrefs.GetFloat("diamondCount"));
 
         // 每日超值: an ad, 30 diamonds.
         printed = MainGame.Printed(() =>
         {
-            Click(shop + "每日超值/adBtn");
+            MainGame.Click(shop + "每日超值/adBtn");
             Engine.Run(0.5f);
         });
         Assert.Equal(80, PlayerPrefs.GetFloat("diamondCount"));
