@@ -333,19 +333,9 @@ public static partial class MainScene
         ruqin.attackPs = Effects("attackPs", 15);
         ruqin.attackPs2 = Effects("attackPs2_", 15);
         ruqin.attackPs3 = Effects("attackPs3_", 8);
-        ruqin.soulPs = Effect("soulPs");
-        ruqin.soulPsEnemy = Effect("soulPsEnemy");
-        ruqin.zhuoshaoPs1 = Effect("zhuoshaoPs1");
-        ruqin.zhuoshaoPs2 = Effect("zhuoshaoPs2");
-        ruqin.qishiPs1 = Effect("qishiPs1");
-        ruqin.qishiPs2 = Effect("qishiPs2");
-        ruqin.naimaPs1 = Effect("naimaPs1");
-        ruqin.naimaPs2 = Effect("naimaPs2");
-        ruqin.hanbingPs1 = Effect("hanbingPs1");
-        ruqin.hanbingPs2 = Effect("hanbingPs2");
-        ruqin.hanbingPs3 = Effect("hanbingPs3");
-        ruqin.jianshengPs1 = Effect("jianshengPs1");
-        ruqin.xuanyunPs = Effect("xuanyunPs");
+        // Each single effect (soulPs, qishiPs1, ...) is a blank prefab named after its field.
+        foreach (var f in typeof(RuqinManager).GetFields())
+            if (f.FieldType == typeof(GameObject) && f.Name != "mainCamera") f.SetValue(ruqin, Effect(f.Name));
 
         var barrack = managers.GetComponent<BarrackManager>();
         Transform cell = SceneKit.Prefab("barrackCell");
