@@ -201,8 +201,7 @@ public static partial class MainScene
         var book = managers.GetComponent<FishBookManager>();
         book.fishSprite = SceneKit.Blanks<Sprite>("fish", 15);
         book.fishRateSprite = SceneKit.Blanks<Sprite>("rate", 4);
-        Transform pop = canvas.Node("Pop/fishBookPop");
-        Transform content = pop.Node("content");
+        Transform content = Pop(canvas, "fishBookPop");
         content.Node("view").Add<ScrollRect>();
         Transform cells = content.Node("view/viewport/content");
         for (int i = 0; i < 15; i++)
@@ -229,7 +228,6 @@ public static partial class MainScene
         ic.Button("next");
         ic.Button("diamond/claimBtn");
         info.Inactive();
-        pop.Inactive();
     }
 
     // The art of a fish card as FishBookManager.SetCellColor and the barrack read it.
@@ -243,10 +241,10 @@ public static partial class MainScene
     static void BuildTraining(Transform managers, Transform canvas)
     {
         var train = managers.GetComponent<TrainManager>();
-        Transform trainPop = canvas.Node("Pop/trainPop");
-        trainPop.Node("content/scroll/view/content");
-        trainPop.Button("content/backBtn");
-        Transform level = trainPop.Node("content/levelPop");
+        Transform trainPop = Pop(canvas, "trainPop");
+        trainPop.Node("scroll/view/content");
+        trainPop.Button("backBtn");
+        Transform level = trainPop.Node("levelPop");
         Transform lc = level.Node("content");
         lc.Text("title/Text");
         lc.Button("backBtn");
@@ -258,7 +256,6 @@ public static partial class MainScene
         lc.Node("bg1/finger").Inactive();
         lc.Image("bg2/reward/image");
         level.Inactive();
-        trainPop.Inactive();
 
         Transform top = canvas.Node("Top");
         top.Button("train");
