@@ -419,8 +419,8 @@ public class FishBookManager : MonoBehaviour
 
     /// <summary>
     /// Draw bands on a 0..99 roll: 0..29 (30%) gives rarity 2, 30..69 (40%) gives rarity 1, and
-    /// 70..99 (30%) gives rarity 0. 鱼骑士 is always in the rarity 2 pool, with no duplicate if
-    /// already unlocked.
+    /// 70..99 (30%) gives rarity 0. 鱼骑士 is always in the rarity 2 pool and 鱼刺客 in the rarity 1
+    /// pool, with no duplicate if already unlocked.
     /// </summary>
     public string GetGaojiName()
     {
@@ -452,6 +452,8 @@ public class FishBookManager : MonoBehaviour
 
         if (!gaojiRateArray.Contains("鱼骑士"))
             gaojiRateArray.Add("鱼骑士");
+        if (!xiyouRateArray.Contains("鱼刺客"))
+            xiyouRateArray.Add("鱼刺客");
 
 
         int randRange = UnityEngine.Random.Range(0, 100);
@@ -471,7 +473,7 @@ public class FishBookManager : MonoBehaviour
 
     /// <summary>
     /// Draw bands: 0..1 (2%) gives rarity 3, 2..24 (23%) gives rarity 2, 25..64 (40%) gives rarity
-    /// 1, and 65..99 (35%) gives rarity 0. 寒冰鱼 and 鱼骑士 are always in their pools.
+    /// 1, and 65..99 (35%) gives rarity 0. 寒冰鱼, 鱼骑士 and 鱼刺客 are always in their pools.
     /// </summary>
     public string GetShishiName()
     {
@@ -509,6 +511,8 @@ public class FishBookManager : MonoBehaviour
             gaojiRateArray.Add("鱼骑士");
         if (!shishiRateArray.Contains("寒冰鱼"))
             shishiRateArray.Add("寒冰鱼");
+        if (!xiyouRateArray.Contains("鱼刺客"))
+            xiyouRateArray.Add("鱼刺客");
 
         var randRange = UnityEngine.Random.Range(0, 100);
         if (randRange < 2)

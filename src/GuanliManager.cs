@@ -193,6 +193,7 @@ public class GuanliManager : MonoBehaviour
                     // fishCount is saved before LoadData, so the rebuilt panel shows the next
                     // price and a new listener with the updated count.
                     PlayerPrefs.SetInt("fishCount", fishCount + 1);
+                    TopManager.Instance.UpdateCount();
 
                     LoadData();
 

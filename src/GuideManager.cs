@@ -77,12 +77,15 @@ public class GuideManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The closing text of the building tutorial stays up until the next click.
+    /// The closing text of the building tutorial stays up until the next click. The boatman is at
+    /// level 2 by now, so the task bar comes in with the first task's finger.
     /// </summary>
     public void ShowChuanfuGuide2()
     {
         HideGuide();
         ShowUntilClick("chuanfuGuide2");
+        TaskManager.Instance.ShowTask();
+        TaskManager.Instance.GuideFinger();
     }
 
     public void HideChuanfuGuide()

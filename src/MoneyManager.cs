@@ -20,6 +20,14 @@ public class MoneyManager : MonoBehaviour
         instance = this;
     }
 
+    /// <summary>
+    /// Shows the saved gold when the scene starts, as the shooting prototype has no TopManager.
+    /// </summary>
+    void Start()
+    {
+        UpdateMoney();
+    }
+
     public void GetMoney(double count)
     {
         ES3.Save("goldCount", ES3.Load("goldCount", 0d) + count);

@@ -517,6 +517,7 @@ public class PlayerControl : MonoBehaviour
         PlayerPrefs.SetInt("fuluFishCount", count + 1);
 
         List<Transform> transList = FishManager.Instance.GenerateFuluFish(1);
+        FishManager.Instance.UpdateFishSkin();
         foreach (Transform trans in transList)
         {
             trans.GetComponent<FishCell>().SetStop();

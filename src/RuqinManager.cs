@@ -478,6 +478,7 @@ public class RuqinManager : MonoBehaviour
         // This leaves the battle without settling. The lineup is rebuilt and the camera snaps back
         // to the first pose.
         HideBttleUi(true);
+        TreasureManager.Instance.UpdateCount();
         ruqinCanvasTrans.Find("Top/PK").gameObject.SetActive(false);
         FormatManager.Instance.ClearAllFish();
         FormatManager.Instance.InitFish();

@@ -24,7 +24,7 @@ public class TreasureManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only saves; the gift is refreshed by UpdateCount, which battle calls after the settle.
+    /// Only saves; the gift is refreshed by UpdateCount, which battle calls after the settle or a retreat.
     /// </summary>
     public void GetTreasure()
     {

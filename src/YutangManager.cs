@@ -231,9 +231,9 @@ public class YutangManager : MonoBehaviour
 
             OpenPop();
 
-            level += 1;
+            yutangLevel = level + 1;
             UpdateExp();
-            PlayerPrefs.SetInt("yutangLevel", level + 1);
+            PlayerPrefs.SetInt("yutangLevel", yutangLevel);
             SeaweedManager.Instance.ReGenerateSeaweed();
             PlayerPrefs.SetFloat("yutangExp", 0);
             TaskManager.Instance.UpdateTask();

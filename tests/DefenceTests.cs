@@ -67,6 +67,21 @@ public class DefenceTests
     }
 
     [Fact]
+    public void BackingOutOfABattleShowsTheGiftCounterAgain()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("treasureCount", 1);
+        MainGame.Start();
+        MainGame.EnterArena();
+
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        Assert.False(MainGame.Active("Canvas/Top/gift"));
+        MainGame.Click("Canvas/RuqinCanvas/Top/PK/backBtn");
+        Assert.True(MainGame.Active("Canvas/Top/gift"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void BuyingAFishSpendsBonesAndFillsACellThenTheBarrack()
     {
         TestEngine.Fresh();

@@ -261,7 +261,8 @@ public class EconomyTests
         Input.PressKey(KeyCode.Z);
         Engine.Step();
         Assert.True(MainGame.Active("Canvas/Pop/yutang"));
-        Assert.Equal(3, PlayerPrefs.GetInt("yutangLevel"));
+        Assert.Equal(2, PlayerPrefs.GetInt("yutangLevel"));
+        Assert.Equal("2", MainGame.Text("Canvas/Top/levelBg/level"));
         Assert.Empty(Engine.Exceptions);
     }
 

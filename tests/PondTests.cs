@@ -171,6 +171,25 @@ public class PondTests
     }
 
     [Fact]
+    public void AFishCaughtDuringPlayEatsAgainstThePondsCapAndIsProcessedIntoFood()
+    {
+        TestEngine.Fresh();
+        MainGame.Start();
+        Input.PressKey(KeyCode.V);
+        Engine.Run(1);
+
+        // A dive, back to the start, then 25 to the left and 4 behind onto 初始加工.
+        MainGame.Drag(0, 100, 2.5f);
+        MainGame.Drag(0, -100, 2.5f);
+        MainGame.Drag(-250, -40, 1.41f);
+        Engine.Run(3);
+        // The flock's fish is fat, worth its cap; the caught one adds what it ate of the same cap.
+        double cap = GameData.Instance.yurouMax[0];
+        Assert.InRange(ES3.Load("foodCount", 0d), cap + 1, 2 * cap);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheFoodPileIsDrawnAgainstTheWorkersLevel()
     {
         TestEngine.Fresh();
@@ -197,6 +216,7 @@ public class PondTests
         Assert.Equal(2, PlayerPrefs.GetInt("fishCount"));
         Assert.Equal(2, FishManager.Instance.allFish.Count);
         Assert.Equal(2, Engine.FindPath("FlockBox").childCount);
+        Assert.Equal("2", MainGame.Text("Canvas/Top/countBg/count"));
         Assert.Equal(0, Gold);
         Assert.Equal("0", MainGame.Text("Canvas/Top/goldBg/count"));
 
@@ -315,6 +335,13 @@ public class PondTests
         Assert.Equal(2, PlayerPrefs.GetInt("banzhuanLevel"));
         Assert.Equal("lv.2", MainGame.Text("Canvas/Pop/personUpgrade/content/bg1/level"));
         Assert.Equal(9650, Gold);
+
+        // Closing it ends the building tutorial: the task bar comes in with its finger.
+        Assert.False(MainGame.Active("Canvas/Down/task"));
+        MainGame.Click("Canvas/Pop/personUpgrade/content/backBtn");
+        Engine.Run(0.2f);
+        Assert.Equal(5, PlayerPrefs.GetInt("cishenGuide"));
+        Assert.True(MainGame.Active("Canvas/Down/task/finger"));
         Assert.Empty(Engine.Exceptions);
     }
 
@@ -335,6 +362,31 @@ public class PondTests
         MainGame.Drag(100, 0, 0.83f);
         Assert.Equal("炭烤烧鱼", MainGame.Text("Canvas/Pop/buildUpgrade/content/title/title"));
         Assert.True(MainGame.Active("Canvas/Pop/buildUpgrade/content/upgradeBtn"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void Before鱼刺客IsUnlockedEveryEpicDrawStillNamesItsThreeCards()
+    {
+        TestEngine.Fresh();
+        // At level 21 only 咸鱼步兵 and 咸鱼弓兵 are unlocked.
+        PlayerPrefs.SetInt("ruqinLevel", 21);
+        PlayerPrefs.SetInt("shopDiamondGuide", 1);
+        MainGame.Start();
+        MoneyManager.Instance.GetDiamond(1000);
+        ShopManager.Instance.OpenShop();
+        const string cell = "Canvas/Pop/ShopPop/content/diamondPop/content/cell/cell";
+
+        for (int draw = 0; draw < 10; draw++)
+        {
+            for (int i = 0; i < 3; i++) Engine.FindPath(cell + i + "/nameBg/Text").GetComponent<Text>().text = "";
+            MainGame.Click("Canvas/Pop/ShopPop/content/卡包/史诗卡包/Btn");
+            Engine.Run(1.2f);
+            for (int i = 0; i < 3; i++) MainGame.Click(cell + i + "/btn");
+            Engine.Run(1);
+            for (int i = 0; i < 3; i++) Assert.NotEqual("", MainGame.Text(cell + i + "/nameBg/Text"));
+        }
+        Assert.Equal(0, PlayerPrefs.GetFloat("diamondCount"));
         Assert.Empty(Engine.Exceptions);
     }
 

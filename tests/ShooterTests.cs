@@ -44,6 +44,7 @@ public class ShooterTests
     public void ReleasedInRangeThePlayerShootsPayingTenAShot()
     {
         Transform player = Load(1000);
+        Assert.Equal(Conversion.StringUnit(1000d), Engine.FindPath("Canvas/Top/goldBg/count").GetComponent<Text>().text);
         Walk(1);
         Engine.Run(0.5f);
 
