@@ -354,6 +354,7 @@ public class BuildManager : MonoBehaviour
 	{
 		int[] unlockPrice = new int[3] { 50, 1800, 11440 };
 		string[] type = new string[3] { "cishenLevel", "kaoyuLevel", "zhuyuLevel" };
+		string[] translateCurType = new string[3] { "cishenCurCount", "kaoyuCurCount", "zhuyuCurCount" };
 		Transform[] build = new Transform[3] { build_cishen, build_shaoyu, build_zhuyu };
 		string[] name = new string[3] { "大锤刺身", "炭烤烧鱼", "水壶煮鱼" };
 		List<double[]> xiaolvList = new List<double[]> { cishenXiaolv, kaoyuXiaolv, zhuyuXiaolv };
@@ -384,6 +385,7 @@ public class BuildManager : MonoBehaviour
 				// A new building starts with five cycles' worth of input stock. Example: rate 10
 				// gives 50.
 				translateCur[index] = xiaolvList[index][0] * 5.0;
+				ES3.Save(translateCurType[index], translateCur[index]);
 				UpdateTranslate(index);
 				TopManager.Instance.UpdateReward();
 				StartCoroutine(BuildWork(index));
@@ -477,7 +479,7 @@ public class BuildManager : MonoBehaviour
 				UpdateInfo();
 				// Passing the same count twice redraws the package against the new, larger max
 				// without animating anything.
-				ChangePackage(translateCur[index], translateCur[index], index);
+				ChangePackage(translateNext[index], translateNext[index], index);
 				TopManager.Instance.UpdateReward();
 				TaskManager.Instance.UpdateTask();
 				TTADManager.Instance.BuildingUpgrade(name[index], curLevel + 1);
@@ -1081,12 +1083,13 @@ public class BuildManager : MonoBehaviour
 		double delta = xiaolvList[index][level - 1];
 		double remain = translateCur[index] - delta;
 		// Finished-stock overflow is checked before input shortage. With output rate 10, next 95
-		// and max 100, overflow is 5, so 5 moves and cur drops by 5. If next already sits at max,
-		// delta becomes 0 and nothing moves, which BuildWork shows as the storage-full tip.
+		// and max 100, overflow is 5, so 5 moves and cur drops by 5 (with cur 3, only 3 moves). If
+		// next already sits at max, delta becomes 0 and nothing moves, which BuildWork shows as the
+		// storage-full tip.
 		double overFlow = delta + translateNext[index] - curMax;
 		if (overFlow > 0.0)
 		{
-			delta -= overFlow;
+			delta = Math.Min(delta - overFlow, translateCur[index]);
 			translateCur[index] -= delta;
 			translateNext[index] += delta;
 		}
@@ -1169,15 +1172,12 @@ public class BuildManager : MonoBehaviour
 			{
 				for (int j = 0; j < trans.childCount; j++)
 				{
-					// The comparison is <=, so child index nextFoodCount stays visible and one
-					// more item shows than the computed count. The fish-food display in
-					// ChangeFishFood uses <.
-					trans.GetChild(j).gameObject.SetActive((j <= nextFoodCount));
+					trans.GetChild(j).gameObject.SetActive((j < nextFoodCount));
 				}
 				return;
 			}
-			// Children are taken by index, so the package object must have at least 9 children (10
-			// with the <= toggle above) for a full store.
+			// Children are taken by index, so the package object must have at least 9 children for
+			// a full store.
 			for (int k = curFoodCount; k < nextFoodCount; k++)
 			{
 				Transform food = trans.GetChild(k);
@@ -1209,11 +1209,9 @@ public class BuildManager : MonoBehaviour
 		UpdateTranslate(0);
 		UpdateTranslate(1);
 		UpdateTranslate(2);
-		// Packages are drawn from translateCur, while other calls pass the finished count
-		// translateNext.
-		ChangePackage(translateCur[0], translateCur[0], 0);
-		ChangePackage(translateCur[1], translateCur[1], 1);
-		ChangePackage(translateCur[2], translateCur[2], 2);
+		ChangePackage(translateNext[0], translateNext[0], 0);
+		ChangePackage(translateNext[1], translateNext[1], 1);
+		ChangePackage(translateNext[2], translateNext[2], 2);
 	}
 
 	private void UpdateTranslate(int index)

@@ -82,8 +82,8 @@ public class FishCell : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        // Eating only counts while the player is swimming.
-        if (!PlayerControl.Instance.inSwim) return;
+        // Eating only counts while the player is swimming, and once Start has set the fish up.
+        if (!PlayerControl.Instance.inSwim || fatTag == null) return;
         if (other.tag == "seaweed")
         {
             // This compares with the cached fatValue from Start; the local below reads the current

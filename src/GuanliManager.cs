@@ -114,9 +114,10 @@ public class GuanliManager : MonoBehaviour
 
 
             // fishCount starts at 1 and goes up by one per purchase. Purchase n costs
-            // yuqunXiaohaoCount[n - 1]; for example, the first purchase costs index 0.
+            // yuqunXiaohaoCount[n - 1]; for example, the first purchase costs index 0. Past the
+            // table's end, each purchase costs its last price.
             var fishCount = PlayerPrefs.GetInt("fishCount", 1);
-            var xiaohaoCount = yuqunXiaohaoCount[fishCount - 1];
+            var xiaohaoCount = yuqunXiaohaoCount[Math.Min(fishCount, yuqunXiaohaoCount.Length) - 1];
 
             var fishTypeArr = FishManager.Instance.GetFishType();
 

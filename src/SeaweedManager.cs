@@ -103,8 +103,7 @@ public class SeaweedManager : MonoBehaviour
     public double GetHealth()
     {
         int yutang = PlayerPrefs.GetInt("yutangLevel", 1);
-        // Indexed by yutangLevel directly, unlike GenerateSeaweed, which uses level minus one.
-        return shuicaoHealth[yutang];      
+        return shuicaoHealth[yutang - 1];      
     }
 
    

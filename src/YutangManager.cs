@@ -232,6 +232,7 @@ public class YutangManager : MonoBehaviour
             OpenPop();
 
             yutangLevel = level + 1;
+            delaySaveExpValue = 0;
             UpdateExp();
             PlayerPrefs.SetInt("yutangLevel", yutangLevel);
             SeaweedManager.Instance.ReGenerateSeaweed();
@@ -254,10 +255,9 @@ public class YutangManager : MonoBehaviour
             return;
         }
 
-        // Saved experience is reset to zero while the in-memory delaySaveExpValue is left as it
-        // is.
         PlayerPrefs.SetInt("yutangLevel", yutangLevel + count);
         SeaweedManager.Instance.ReGenerateSeaweed();
+        delaySaveExpValue = 0;
         PlayerPrefs.SetFloat("yutangExp", 0);
         TaskManager.Instance.UpdateTask();
         FishManager.Instance.ReSetLeavesPs();

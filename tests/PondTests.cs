@@ -229,6 +229,33 @@ public class PondTests
     }
 
     [Fact]
+    public void PastTheLastPriceTheManagementHouseSellsFishAtThatPrice()
+    {
+        TestEngine.Fresh();
+        // The next purchase is the table's 50th and last.
+        const int prices = 50;
+        PlayerPrefs.SetInt("fishCount", prices);
+        MainGame.Start();
+        double last = GameData.Instance.yuqunXiaohaoCount[prices - 1];
+        MoneyManager.Instance.GetMoney(2 * last);
+
+        MainGame.Drag(-200, 50, 2.25f);
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
+        MainGame.Click("Canvas/Pop/guanli/content/upgradeBtn");
+        Assert.Equal(prices + 2, PlayerPrefs.GetInt("fishCount"));
+        Assert.Equal(0, Gold);
+
+        // Off the pad and back: it opens again.
+        MainGame.Click("Canvas/Pop/guanli/content/backBtn");
+        Engine.Run(0.2f);
+        MainGame.Drag(100, 0, 0.5f);
+        MainGame.Drag(-100, 0, 0.5f);
+        Assert.True(MainGame.Active("Canvas/Pop/guanli"));
+        Assert.Equal(Conversion.StringUnit(last), MainGame.Text("Canvas/Pop/guanli/content/upgradeBtn/price"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void TheWorkerCarriesFoodAndTheBoatmanSellsWhatTheKitchenMakes()
     {
         TestEngine.Fresh();
@@ -281,6 +308,22 @@ public class PondTests
         Engine.Run(12);
         Assert.Equal(50, ES3.Load("kaoyuCurCount", 0d));
         Assert.Equal(20, ES3.Load("chuanfuCurCount", 0d));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void ANearlyFullKitchenCooksNoMoreThanItsInputHolds()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("kaoyuLevel", 1);
+        // A cycle of 5 has room for 3 in the store of 250, but only 2 come in.
+        ES3.Save("kaoyuCurCount", 2d);
+        ES3.Save("kaoyuNextCount", 247d);
+        MainGame.Start();
+
+        Engine.Run(5.5f);
+        Assert.Equal(0, ES3.Load("kaoyuCurCount", 1d));
+        Assert.Equal(249, ES3.Load("kaoyuNextCount", 0d));
         Assert.Empty(Engine.Exceptions);
     }
 
