@@ -32,6 +32,10 @@ public class BuffManager : MonoBehaviour
     private bool inInitDownBuff;
     private bool inInitUpBuff;
 
+    // The latest countdown of each buff; an older one (a regrant, a second Init, a resume) ends at its
+    // next tick instead of counting down the same stored time beside the new one.
+    private Dictionary<string, int> buffRuns = new Dictionary<string, int>();
+
     private void Awake()
     {
         instance = this;
@@ -106,7 +110,7 @@ public class BuffManager : MonoBehaviour
     
     /// <summary>
     /// The flag blocks a second run within 0.5 s, because two runs would subtract offline seconds
-    /// twice and start duplicate BuffIe coroutines that each decrement the stored time.
+    /// twice.
     /// </summary>
     private void InitDownBuff()
     {
@@ -166,15 +170,14 @@ public class BuffManager : MonoBehaviour
     }
     
     /// <summary>
-    /// On resume every coroutine on this object is stopped, including popup countdowns and the bone
-    /// cooldown, and the timers are rebuilt from storage. The short Invoke delay leaves time for
-    /// offline seconds to be measured after resuming.
+    /// On resume the timers are rebuilt from storage, each new countdown ending the one that ran
+    /// before; the other coroutines (a popup's close delay and countdown, the bone cooldown) go on.
+    /// The short Invoke delay leaves time for offline seconds to be measured after resuming.
     /// </summary>
     private void OnApplicationPause(bool pause)
     {
         if (!pause)
         {
-            StopAllCoroutines();
             Invoke("InitDownBuff", 0.05f);
             Invoke("InitUpBuff", 0.05f);
         }
@@ -669,12 +672,14 @@ public class BuffManager : MonoBehaviour
     IEnumerator BuffIe(string buffName, Text timeText)
     {
         var ps = timeText.transform.parent.Find("ps");
+        int run = buffRuns[buffName] = buffRuns.GetValueOrDefault(buffName) + 1;
         
         var time = PlayerPrefs.GetInt("buffTime_" + buffName, 0);
 
-        // An already expired or never-started buff still clears its flag and particle object,
-        // which is what switches effects off after a long offline period.
-        if (time <= 0)
+        // An expired or never-started buff clears its flag and particle object. One that was
+        // running when it ran out offline goes on with 0 seconds, so the expiry below switches its
+        // effects off and respawns its pickup.
+        if (time <= 0 && !isInBuffDic.GetValueOrDefault(buffName))
         {
             isInBuffDic[buffName] = false;
             timeText.text = "00:00";
@@ -708,6 +713,10 @@ public class BuffManager : MonoBehaviour
             timeText.text = TimeManager.Instance.FormatTime(time, 2);
             
             yield return new WaitForSeconds(1);
+            if (buffRuns[buffName] != run)
+            {
+                yield break;
+            }
             time--;
 
             // The loop shows the starting value for a full second before decrementing, so a

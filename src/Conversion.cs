@@ -21,9 +21,9 @@ public class Conversion : MonoBehaviour {
         string valueOut;
         if (v > 0)
         {
-            // "##" rounds to a whole number with no separators, so string length equals digit
-            // count.
-            valueOut = v.ToString("##");
+            // "0" rounds to a whole number with no separators, so string length equals digit
+            // count; one that rounds to 0 gives "0".
+            valueOut = v.ToString("0");
         }
         else
         {

@@ -3,10 +3,16 @@ using UnityEngine;
 
 public class FingerAnima2 : MonoBehaviour
 {
+    Vector3 startPos;
+    private void Awake()
+    {
+        startPos = transform.Find("finger").localPosition;
+    }
     private void OnEnable()
     {
-        // Loops forever from its current position to the origin, restarting at the start each
-        // time.
+        // Loops forever from its start position to the origin, restarting at the start each
+        // time; an enable after a disable mid-tween starts again from the same place.
+        transform.Find("finger").localPosition = startPos;
         transform.Find("finger").DOLocalMove(Vector3.zero, 1).SetLoops(-1);
     }
     private void OnDisable()

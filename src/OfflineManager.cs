@@ -17,7 +17,8 @@ public class OfflineManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Guards against opening the pop-up twice; cleared only when one of its buttons pays out.
+    /// Guards against opening the pop-up twice; cleared when one of its buttons pays out, or at once
+    /// when there is nothing to pay.
     /// </summary>
     bool inOpen = false;
     private void Awake()
@@ -34,8 +35,6 @@ public class OfflineManager : MonoBehaviour
         }
 
 
-        // Set before the zero-reward check, so if the reward is zero this stays true and later
-        // calls return early.
         inOpen = true;
         Transform onlinePop = GameObject.Find("Canvas").transform.Find("Pop").Find("OfflinePop");
         Transform content = onlinePop.Find("content");
@@ -49,6 +48,7 @@ public class OfflineManager : MonoBehaviour
 
         if (num <= 0)
         {
+            inOpen = false;
             return;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 public static class ReflectionHelpers
 {
@@ -10,12 +11,21 @@ public static class ReflectionHelpers
 		var assemblies = aAppDomain.GetAssemblies();
 		foreach( var assembly in assemblies )
 		{
-			// GetTypes can throw ReflectionTypeLoadException. IsSubclassOf excludes aType itself
-			// and interface implementations.
-			var types = assembly.GetTypes();
+			// GetTypes throws ReflectionTypeLoadException when a type cannot be loaded; the types
+			// that did load are in its Types, with null for the others. IsSubclassOf excludes
+			// aType itself and interface implementations.
+			Type[] types;
+			try
+			{
+				types = assembly.GetTypes();
+			}
+			catch( ReflectionTypeLoadException e )
+			{
+				types = e.Types;
+			}
 			foreach( var type in types )
 			{
-				if( type.IsSubclassOf( aType ) )
+				if( type != null && type.IsSubclassOf( aType ) )
 					result.Add( type );
 			}
 		}

@@ -542,8 +542,10 @@ public class ShopManager : MonoBehaviour
 			btn.onClick.AddListener(delegate()
 			{
 				HapticManager.Instance.ButtonHaptic();
-				// openCount rises only on a cell's first click, because that listener is replaced
-				// once the flip starts. The title appears once all three cells are revealed.
+				// openCount rises only on a cell's first click: the button takes no click while it
+				// turns, and its listener is replaced halfway. The title appears once all three
+				// cells are revealed.
+				btn.interactable = false;
 				openCount++;
 				if (openCount >= 3)
 				{

@@ -230,22 +230,27 @@ public class TTADManager : MonoBehaviour
 
     /// <summary>
     /// AdComplete is reset after ShowRewardAd returns. If the SDK reported verification
-    /// synchronously inside the show call, that result would be cleared.
+    /// synchronously inside the show call, that result would be cleared. The music is hidden only
+    /// when an ad shows, as only a shown ad's close restores it.
     /// </summary>
     public void AutoShowReward()
     {
 
-        AudioManager.Instance.HideBgm();
-
         ShowRewardAd();
+        if (inAd)
+        {
+            AudioManager.Instance.HideBgm();
+        }
         AdComplete = false;
     }
 
     public void AutoShowFull()
     {
-        AudioManager.Instance.HideBgm();
         Debug.Log("showfull");
-        ShowFullScreenVideoAd();
+        if (ShowFullScreenVideoAd())
+        {
+            AudioManager.Instance.HideBgm();
+        }
     }
 
 
@@ -332,9 +337,6 @@ public class TTADManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Background music is not restored here, unlike ExFullFinish.
-    /// </summary>
     public void ExFullError()
     {
         if (FullError != null)
@@ -346,7 +348,7 @@ public class TTADManager : MonoBehaviour
         LoadFullScreenVideoAd();
         FullError = null;
         inFullAd = false;
-
+        AudioManager.Instance.UpdateBgm();
     }
 
     /// <summary>
@@ -530,14 +532,17 @@ public class TTADManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The ad object is disposed here, but inAd stays true and no reload starts. Recovery waits for
-    /// the next resume or LoadRewardAd call.
+    /// The ad object is disposed here; the ad is over, so the music comes back and the next one
+    /// loads.
     /// </summary>
     void OnVideoError()
     {
         Debug.Log("onRewardedAdError");
         ReleaseAdObject();
         AdShowError();
+        inAd = false;
+        LoadRewardAd();
+        AudioManager.Instance.UpdateBgm();
     }
 
     void OnRewardVerify(bool rewardVerify, float rewardAmount, string rewardName)
@@ -807,12 +812,13 @@ public class TTADManager : MonoBehaviour
         }
         _lgAbsFullScreenVideoAd = LGSDKAd.MediationAdService.CreateFullScreenVideoAd();
 
-        // Here the retry happens before the release, so the reload still sees the old ad and
-        // returns. The release then leaves no ad and no load pending.
+        // As for the reward ad, the release comes before the retry, or the reload would see the
+        // old ad and return.
         _lgAbsFullScreenVideoAd.OnLoadError = (int code, string message) =>
         {
             isLoadingAdFull = false;
             Debug.Log($"OnFullScreenError-- code : {code}--message : {message}");
+            ReleaseAdObjectFull();
             if (instance.fullLoadedNumber < 3)
             {
                 instance.LoadFullScreenVideoAd();
@@ -824,7 +830,6 @@ public class TTADManager : MonoBehaviour
             }
             instance.couldShowFull = false;
             instance.AdSend(2, code.ToString());
-            ReleaseAdObjectFull();
         };
 
         _lgAbsFullScreenVideoAd.OnFullScreenVideoAdLoaded = () =>

@@ -142,12 +142,13 @@ public class TaskManager : MonoBehaviour
         }
         img.fillAmount = percent;
         // Listeners are replaced on every refresh so a click claims only the task shown now, using
-        // the captured taskLevel and percent.
+        // the captured taskLevel and percent; a second click before the refresh finds the task
+        // already claimed.
         btn.onClick.RemoveAllListeners();
         btn.onClick.AddListener(() =>
         {
             HapticManager.Instance.ButtonHaptic();
-            if (percent >= 1)
+            if (percent >= 1 && PlayerPrefs.GetInt("taskLevel", 0) == taskLevel)
             {
 
                 if (taskLevel <= taskContent.Length - 1)

@@ -153,6 +153,24 @@ public class ComponentTests
     }
 
     [Fact]
+    public void FingerAnima2StartsItsLoopFromTheSameSpotAfterADisableMidTween()
+    {
+        TestEngine.Fresh();
+        var hint = new GameObject("hint");
+        var finger = new GameObject("finger").transform;
+        finger.SetParent(hint.transform, false);
+        finger.localPosition = new Vector3(100, 0, 0);
+        hint.AddComponent<FingerAnima2>();
+        Engine.Run(0.5f);
+        Vector3 half = finger.localPosition;
+
+        hint.SetActive(false);
+        hint.SetActive(true);
+        Engine.Run(0.5f);
+        Assert.Equal(half, finger.localPosition);
+    }
+
+    [Fact]
     public void GetAllDerivedTypesFindsEverySubclassButNotTheTypeItself()
     {
         TestEngine.Fresh();

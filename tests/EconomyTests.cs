@@ -34,11 +34,36 @@ public class EconomyTests
         Assert.True(eaten > 0);
         Assert.Equal(2f * eaten / 100, Engine.FindPath("Canvas/Top/levelBg/fill").GetComponent<UnityEngine.UI.Image>().fillAmount, 4);
 
+        MainGame.FastForward(300);
         MainGame.Click("Canvas/Down/buff/exp");
         Assert.False(MainGame.Active("Canvas/Pop/UiBuffPop/content/freeBtn"));
         AssertOneAd(MainGame.Printed(() => MainGame.Click("Canvas/Pop/UiBuffPop/content/adBtn")), "Buff_exp");
         Assert.Equal(600, PlayerPrefs.GetInt("buffTime_exp"));
         Assert.False(MainGame.Active("Canvas/Pop/UiBuffPop"));
+        // The regrant runs its full 600 s; the first grant's countdown does not end it early.
+        MainGame.FastForward(400);
+        Assert.True(MainGame.Active("Canvas/Down/buff/exp/ps"));
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AResumeEndsABuffThatRanOutOfflineAndKeepsThePopupsCloseDelay()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("buffGuide_ice", 1);
+        MainGame.Start();
+        Engine.Run(1);
+        MainGame.Click("Canvas/Down/buff/ice");
+        MainGame.Click("Canvas/Pop/UiBuffPop/content/freeBtn");
+
+        // Away for longer than the ice buff's 300 s, leaving within the popup's 0.1 s close delay.
+        Engine.Pause(true);
+        PlayerPrefs.SetString("offlineTime", DateTime.Now.AddSeconds(-400).ToBinary().ToString());
+        Engine.Pause(false);
+        Engine.Run(1.5f);
+
+        Assert.False(MainGame.Active("WalkMan/trail"));
+        Assert.Equal(0, MainManager.Instance.popCount);
         Assert.Empty(Engine.Exceptions);
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for the Unity player loop, driven by the host (the player program and the tests): scene
 // loading, the messages (Awake, OnEnable, Start, also as a coroutine, FixedUpdate, Update, LateUpdate,
-// OnDisable, OnDestroy, OnApplicationQuit), coroutines, Invoke, delayed Destroy and fixed-step time. Its
-// state is static, as Unity's is. Exceptions thrown by the game's code are logged and the frame goes on,
-// as in Unity.
+// OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit), coroutines, Invoke, delayed Destroy and
+// fixed-step time. Its state is static, as Unity's is. Exceptions thrown by the game's code are logged
+// and the frame goes on, as in Unity.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -180,10 +180,13 @@ namespace UnityEngine
             QuitRequested = true;
         }
 
-        static void ForEachLive(string message)
+        /// <summary>Host: the app goes to the background (true) or comes back (false): OnApplicationPause to every behaviour.</summary>
+        public static void Pause(bool paused) => ForEachLive("OnApplicationPause", paused);
+
+        static void ForEachLive(string message, object arg = null)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.destroyed && mb.isActiveAndEnabled && !pendingStart.Contains(mb)) Send(mb, message);
+                if (!mb.destroyed && mb.isActiveAndEnabled && !pendingStart.Contains(mb)) Send(mb, message, arg);
         }
 
         internal static void Guard(Action action)
