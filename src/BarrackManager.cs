@@ -336,9 +336,10 @@ public class BarrackManager : MonoBehaviour
                             // the drag.
                             scroll.enabled = false;
                             // A press that hit layer 16 without a BarrackCell restarts the loop
-                            // instead of picking.
+                            // instead of picking, with scrolling enabled again.
                             if (curCell == null)
                             {
+                                scroll.enabled = true;
                                 StartCheckCellOnclick();
                                 yield break;
                             }
@@ -430,7 +431,7 @@ public class BarrackManager : MonoBehaviour
                                     PlayerPrefs.SetString("barrackInfo_" + curCell.barrackIndex, "null_1");
                                     PlayerPrefs.SetString("formatInfo_" + cell.formatIndex,
                                         infoArr[0] + "_" + (star + 1));
-                                    cell.inMerge = false;
+                                    cell.inMerge = true;
                                     downFish.DOMove(fish.position, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
                                     {
                                         Destroy(downFish.gameObject);

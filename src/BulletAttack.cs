@@ -24,10 +24,10 @@ public class BulletAttack : MonoBehaviour
                 yield break;
             }
             Vector3 dir = (target.position - move.position).normalized;
-            move.position += dir * speed * Time.deltaTime;
+            // The step stops at the target, so a frame's step (14 × deltaTime) never carries the
+            // projectile past it and out of the 0.1 arrival radius.
+            move.position += dir * Mathf.Min(speed * Time.deltaTime, Vector3.Distance(target.position, move.position));
 
-            // The 0.1 arrival radius must be larger than one frame's step (14 × deltaTime), or a
-            // slow frame can step past it.
             if (Vector3.Distance(target.position, move.position) < 0.1f)
             {
                 break;

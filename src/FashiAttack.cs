@@ -8,9 +8,9 @@ public class FashiAttack : MonoBehaviour
 {
     public void Init(int power, FormatFish self,int index)
     {
-        // The centre is 17 forward and the half-extent is 34, so the box reaches from 17 behind to
-        // 51 in front.
-        var des = Physics.OverlapBox(transform.position + transform.forward * 17, new Vector3(1, 1, 34), Quaternion.Euler(transform.eulerAngles));
+        // The centre is 34 forward and the half-extent is 34, so the box reaches from the attacker
+        // to 68 in front.
+        var des = Physics.OverlapBox(transform.position + transform.forward * 34, new Vector3(1, 1, 34), Quaternion.Euler(transform.eulerAngles));
         foreach (var hit in des)
         {
             var formatFish = hit.GetComponent<FormatFish>();

@@ -30,6 +30,7 @@ public class FormatFish : MonoBehaviour
     Coroutine frozenCoroutine;
     private Transform dizzPs;
     Coroutine dizzCoroutine;
+    private Transform chargePs;
 
     /// <summary>
     /// Resets all per-match state. Max values are recorded here so that slow-down and healing can
@@ -361,10 +362,9 @@ public class FormatFish : MonoBehaviour
         if (target != null && target.Count > 0 && target[0] != null)
         {
             rig.isKinematic = false;
-            // Applies a random ±5% jitter to moveSpeed. Because it multiplies the stored value on
-            // every restart, the drift builds up until a slow-down or freeze resets moveSpeed from
-            // maxMoveSpeed.
-            moveSpeed *= Random.Range(0.95f, 1.05f);
+            // Applies a random ±5% jitter to moveSpeed, taken from maxMoveSpeed (halved during a
+            // slow-down) on every restart, so the jitter does not build up.
+            moveSpeed = (inSlowDown ? maxMoveSpeed / 2 : maxMoveSpeed) * Random.Range(0.95f, 1.05f);
             float moveTime = 0;
             while (true)
             {
@@ -461,10 +461,10 @@ public class FormatFish : MonoBehaviour
             Transform ps1 = Instantiate(RuqinManager.Instance.qishiPs1, transform).transform;
             Destroy(ps1.gameObject, 1f);
             StartCoroutine(Delay(1f, () => {
-                Transform ps2 = Instantiate(RuqinManager.Instance.qishiPs2, transform).transform;
+                chargePs = Instantiate(RuqinManager.Instance.qishiPs2, transform).transform;
                 // 冲刺20m
                 transform.DOMove(transform.position + transform.right * 20, 1f).SetEase(Ease.Linear).OnComplete(() => {
-                    Destroy(ps2.gameObject);
+                    Destroy(chargePs.gameObject);
                     this.GetComponent<Rigidbody>().isKinematic = false;
                     GetComponent<Collider>().isTrigger = false;
                     StartCoroutine("MoveToTarget");
@@ -540,13 +540,19 @@ public class FormatFish : MonoBehaviour
                             }
                             Destroy(ps.gameObject);
                             HapticManager.Instance.AttackHaptic();
-                            // Only the hit path restarts the loop. When no target is alive, this
-                            // skill leaves MoveToTarget stopped.
                             StartCoroutine("MoveToTarget");
                         }).SetEase(Ease.Linear);
                         HapticManager.Instance.AttackHaptic();
                     }
-                    animaTrans.DOMove(transform.position + Vector3.up * -0.2f, Random.Range(0.08f, 0.1f));
+                    animaTrans.DOMove(transform.position + Vector3.up * -0.2f, Random.Range(0.08f, 0.1f)).OnComplete(() =>
+                    {
+                        // With no living target there is no shot to restart the loop, so it restarts
+                        // here, once the weapon is back.
+                        if (targetPos == Vector3.zero)
+                        {
+                            StartCoroutine("MoveToTarget");
+                        }
+                    });
                 });
             });
             // Cleared right away, while the tweens are still playing, so during this skill inSkill
@@ -1012,8 +1018,11 @@ public class FormatFish : MonoBehaviour
                     foreach (FormatFish fish in fishList)
                     {
                         // The healer's normal attack heals its target by attack instead of dealing
-                        // damage.
-                        fish.RestoreHealth(attack);
+                        // damage, if the target still lives.
+                        if (fish != null)
+                        {
+                            fish.RestoreHealth(attack);
+                        }
                     }
                     HapticManager.Instance.AttackHaptic();
                 });
@@ -1177,7 +1186,11 @@ public class FormatFish : MonoBehaviour
             moveSpeed = maxMoveSpeed / 2;
             slowDownPs = Instantiate(RuqinManager.Instance.hanbingPs1, transform).transform;
             slowDownCoroutine = StartCoroutine(Delay(2f, () => {
-                Destroy(slowDownPs.gameObject);
+                // The effect may already have been destroyed by OnFrozen.
+                if (slowDownPs != null)
+                {
+                    Destroy(slowDownPs.gameObject);
+                }
                 attackSpeed = maxAttackSpeed;
                 moveSpeed = maxMoveSpeed;
                 inSlowDown = false;
@@ -1223,7 +1236,17 @@ public class FormatFish : MonoBehaviour
         }
         StopCoroutine("MoveToTarget");
         // Also kills a knight charge or a 剑圣鱼 return that is in progress, so their OnComplete
-        // cleanup does not run.
+        // cleanup does not run; a knight's charge is ended here instead, and the expiry restarts
+        // the loop.
+        if (inSkill && fishName == "鱼骑士")
+        {
+            if (chargePs != null)
+            {
+                Destroy(chargePs.gameObject);
+            }
+            GetComponent<Collider>().isTrigger = false;
+            inSkill = false;
+        }
         transform.DOKill();
         if (!inFrozen)
         {
@@ -1235,6 +1258,9 @@ public class FormatFish : MonoBehaviour
                 GetComponent<Rigidbody>().isKinematic = false;
                 inFrozen = false;
                 frozenCoroutine = null;
+                // A loop that a skill callback or the other effect's expiry started meanwhile is
+                // replaced, so only one runs.
+                StopCoroutine("MoveToTarget");
                 StartCoroutine("MoveToTarget");
             }));
         }
@@ -1252,6 +1278,7 @@ public class FormatFish : MonoBehaviour
                 GetComponent<Rigidbody>().isKinematic = false;
                 inFrozen = false;
                 frozenCoroutine = null;
+                StopCoroutine("MoveToTarget");
                 StartCoroutine("MoveToTarget");
             }));
         }
@@ -1269,6 +1296,16 @@ public class FormatFish : MonoBehaviour
         }
         AudioManager.Instance.PlayAudio("眩晕");
         StopCoroutine("MoveToTarget");
+        // A knight's charge is ended here, as in OnFrozen.
+        if (inSkill && fishName == "鱼骑士")
+        {
+            if (chargePs != null)
+            {
+                Destroy(chargePs.gameObject);
+            }
+            GetComponent<Collider>().isTrigger = false;
+            inSkill = false;
+        }
         transform.DOKill();
         if (!inDizz)
         {
@@ -1280,6 +1317,9 @@ public class FormatFish : MonoBehaviour
                 GetComponent<Rigidbody>().isKinematic = false;
                 inDizz = false;
                 dizzCoroutine = null;
+                // A loop that a skill callback or the other effect's expiry started meanwhile is
+                // replaced, so only one runs.
+                StopCoroutine("MoveToTarget");
                 StartCoroutine("MoveToTarget");
             }));
         }
@@ -1297,6 +1337,7 @@ public class FormatFish : MonoBehaviour
                 GetComponent<Rigidbody>().isKinematic = false;
                 inDizz = false;
                 dizzCoroutine = null;
+                StopCoroutine("MoveToTarget");
                 StartCoroutine("MoveToTarget");
             }));
         }

@@ -168,9 +168,9 @@ public class RuqinManager : MonoBehaviour
             int enemyCount = FormatManager.Instance.enemyFishParent.GetComponentsInChildren<FormatFish>().Length;
             selfCountText.text = selfCount.ToString();
             enemyCountText.text = enemyCount.ToString();
-            // With no fish on either side this is 0/0, which gives NaN for the fill and the marker
-            // position. With 3 own fish and 1 enemy, fill is 0.75.
-            float fill = selfCount * 1f / (selfCount + enemyCount);
+            // With 3 own fish and 1 enemy, fill is 0.75. With no fish on either side it is 0.5, as
+            // for any equal counts.
+            float fill = selfCount + enemyCount == 0 ? 0.5f : selfCount * 1f / (selfCount + enemyCount);
             fillImage.DOFillAmount(fill, 0.2f).SetEase(Ease.Linear);
             // The marker is placed between pkLeft and pkRight in proportion to fill; at 0.75 it
             // sits three quarters of the way toward pkRight.
@@ -483,6 +483,8 @@ public class RuqinManager : MonoBehaviour
         FormatManager.Instance.ClearAllFish();
         FormatManager.Instance.InitFish();
         UpdatePkInfo(false);
+        // The battle's camera move may still be running (and would start the pan at its end).
+        mainCamera.transform.DOKill();
         mainCamera.transform.position = ruqinCamera1Pos.position;
         mainCamera.transform.eulerAngles = ruqinCamera1Pos.eulerAngles;
         StopCoroutine("BattleCameraMove");

@@ -24,10 +24,17 @@ public class RuqinUpAnima : MonoBehaviour
 
     private void OnDisable()
     {
-        // Cube tweens are not killed here and may finish while disabled.
+        // Cube tweens are killed too, so a quick re-enable does not overlap the old cycle.
         StopCoroutine("Anima");
         for (int i = 0; i < arrow.childCount; i++)
             arrow.GetChild(i).DOKill();
+        foreach (Transform cube in new[] { cube1, cube2, cube3 })
+        {
+            cube.DOKill();
+            // The object is already inactive here, so inactive renderers are looked up too.
+            foreach (MeshRenderer r in cube.GetComponentsInChildren<MeshRenderer>(true))
+                r.material.DOKill();
+        }
     }
 
     // ── Animation ─────────────────────────────────────────────────────────────

@@ -559,8 +559,9 @@ public class TrainManager : MonoBehaviour
             enemyCount.text = enemyCountNum.ToString();
 
             // This is the player's share of living units. For example, 3 own and 1 enemy gives a
-            // fill of 0.75, and the PK marker sits 75% of the way from pkLeft to pkRight.
-            float targetFillAmount = (selfCountNum * 1.0f) / (selfCountNum + enemyCountNum);
+            // fill of 0.75, and the PK marker sits 75% of the way from pkLeft to pkRight. With no
+            // units on either side it is 0.5, as for any equal counts.
+            float targetFillAmount = selfCountNum + enemyCountNum == 0 ? 0.5f : (selfCountNum * 1.0f) / (selfCountNum + enemyCountNum);
             fill.DOFillAmount(targetFillAmount, 0.2f).SetEase(Ease.Linear);
 
             Vector3 targetPos = pkLeft.localPosition + (pkRight.localPosition - pkLeft.localPosition) * targetFillAmount;

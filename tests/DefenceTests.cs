@@ -279,6 +279,116 @@ public class DefenceTests
     }
 
     [Fact]
+    public void AnArrowReachesTheStandingFishItFliesAt()
+    {
+        TestEngine.Fresh();
+        MainGame.Start();
+        MainGame.EnterArena();
+        Transform enemy = Engine.FindPath("Ruqin/Scene/EnemyFish").GetComponentInChildren<FormatFish>().transform;
+        // An arrow leaves 0.5 above its archer, here 10 from the enemy.
+        Transform arrow = new GameObject("arrow").transform;
+        arrow.position = enemy.position + new Vector3(-10, 0.5f, 0);
+        bool hit = false;
+
+        arrow.gameObject.AddComponent<BulletAttack>().MoveToTarget(arrow, enemy, () => hit = true);
+        Engine.Run(1);
+        Assert.True(hit);
+    }
+
+    [Fact]
+    public void AMagesBeamHitsTheEnemiesAheadOfItAndNoneBehind()
+    {
+        TestEngine.Fresh();
+        MainGame.Start();
+        MainGame.EnterArena();
+        FormatFish self = Engine.FindPath("Ruqin/Scene/SelfFish").GetComponentInChildren<FormatFish>();
+        Transform enemy = Engine.FindPath("Ruqin/Scene/EnemyFish").GetComponentInChildren<FormatFish>().transform;
+        int Hits() => RuqinManager.Instance.psParent.Cast<Transform>().Count(t => t.name == "attackPs3_4(Clone)");
+        void Beam(float x)
+        {
+            Transform beam = new GameObject("beam").transform;
+            beam.position = enemy.position + new Vector3(x, 0, 0);
+            beam.forward = Vector3.right;
+            beam.gameObject.AddComponent<FashiAttack>().Init(1, self, 4);
+        }
+
+        Beam(-5);
+        Assert.Equal(1, Hits());
+        Beam(5);
+        Assert.Equal(1, Hits());
+    }
+
+    [Fact]
+    public void AKnightFrozenInItsChargeEndsTheCharge()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        PlayerPrefs.SetString("formatInfo_0", "鱼骑士_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        FormatFish knight = FishOn(0).GetComponentInChildren<FormatFish>();
+        Collider body = knight.GetComponent<Collider>();
+
+        // On its first contact the knight charges: its body turns a trigger, and a second later it dashes.
+        for (float t = 0; t < 10 && !body.isTrigger; t += Engine.FrameTime) Engine.Step();
+        Engine.Run(1.5f);
+        knight.OnFrozen();
+        Engine.Run(3.5f);
+        Assert.False(body.isTrigger);
+        Assert.True(knight.transform.Find("qishiPs2(Clone)") == null);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void AFishFrozenThenStunnedStrikesAtItsOwnRateOnceBothWearOff()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        // The healers find no other kind to heal and stand still while the enemy 步兵 strikes them.
+        PlayerPrefs.SetString("formatInfo_0", "鱼奶妈_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        Engine.Run(8);
+        FormatFish enemy = Engine.FindPath("Ruqin/Scene/EnemyFish").GetComponentInChildren<FormatFish>();
+
+        enemy.OnFrozen();
+        Engine.Run(1);
+        enemy.OnDizz();
+        Engine.Run(6);
+        // Each strike's effect lasts 3 s: at 1.1 strikes a second, three in the 3 s since the stun wore off.
+        Assert.InRange(RuqinManager.Instance.psParent.Cast<Transform>().Count(t => t.name == "attackPs0(Clone)"), 2, 4);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
+    public void A寒冰鱼WhoseSkillTargetDiesBeforeTheShotFightsOn()
+    {
+        TestEngine.Fresh();
+        PlayerPrefs.SetInt("ruqinInit", 1);
+        PlayerPrefs.SetInt("ruqinLevel", 15);
+        PlayerPrefs.SetString("formatInfo_0", "寒冰鱼_1");
+        MainGame.Start();
+        MainGame.EnterArena();
+        Engine.Click(Engine.FindPath("Canvas/RuqinCanvas/Down/开战"));
+        // Two of the three fall at once, so enemies are left when the third's sixth turn, its skill, comes.
+        FormatFish[] ice = FishOn(0).GetComponentsInChildren<FormatFish>();
+        ice[1].OnAttack(99999);
+        ice[2].OnAttack(99999);
+        Transform weapon = ice[0].transform.Find("fish/武器");
+
+        // Only the skill swings the weapon this low; its target, the nearest enemy, dies before the shot.
+        for (float t = 0; t < 15 && weapon.localPosition.y > -0.6f; t += Engine.FrameTime) Engine.Step();
+        Engine.FindPath("Ruqin/Scene/EnemyFish").GetComponentsInChildren<FormatFish>()
+            .OrderBy(f => Vector3.Distance(f.transform.position, ice[0].transform.position)).First().OnAttack(99999);
+        bool swung = false;
+        for (float t = 0; t < 1; t += Engine.FrameTime, Engine.Step()) swung |= weapon.localPosition.y > 1;
+        Assert.True(swung);
+        Assert.Empty(Engine.Exceptions);
+    }
+
+    [Fact]
     public void ALostBattlePaysOneBone()
     {
         TestEngine.Fresh();
