@@ -1238,15 +1238,7 @@ public class FormatFish : MonoBehaviour
         // Also kills a knight charge or a 剑圣鱼 return that is in progress, so their OnComplete
         // cleanup does not run; a knight's charge is ended here instead, and the expiry restarts
         // the loop.
-        if (inSkill && fishName == "鱼骑士")
-        {
-            if (chargePs != null)
-            {
-                Destroy(chargePs.gameObject);
-            }
-            GetComponent<Collider>().isTrigger = false;
-            inSkill = false;
-        }
+        EndCharge();
         transform.DOKill();
         if (!inFrozen)
         {
@@ -1285,6 +1277,23 @@ public class FormatFish : MonoBehaviour
         
     }
     /// <summary>
+    /// Ends a knight's charge that a freeze or stun cuts short: its effect, trigger body and
+    /// inSkill, which the charge's own OnComplete would have cleared.
+    /// </summary>
+    void EndCharge()
+    {
+        if (inSkill && fishName == "鱼骑士")
+        {
+            if (chargePs != null)
+            {
+                Destroy(chargePs.gameObject);
+            }
+            GetComponent<Collider>().isTrigger = false;
+            inSkill = false;
+        }
+    }
+
+    /// <summary>
     /// Works the same way as OnFrozen: it stops movement and tweens for 3s and refreshes the timer
     /// on repeat. Only attacks made in range are also blocked while frozen, not while stunned.
     /// </summary>
@@ -1296,16 +1305,7 @@ public class FormatFish : MonoBehaviour
         }
         AudioManager.Instance.PlayAudio("眩晕");
         StopCoroutine("MoveToTarget");
-        // A knight's charge is ended here, as in OnFrozen.
-        if (inSkill && fishName == "鱼骑士")
-        {
-            if (chargePs != null)
-            {
-                Destroy(chargePs.gameObject);
-            }
-            GetComponent<Collider>().isTrigger = false;
-            inSkill = false;
-        }
+        EndCharge();
         transform.DOKill();
         if (!inDizz)
         {
