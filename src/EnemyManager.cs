@@ -19,8 +19,8 @@ public class EnemyManager : MonoBehaviour {
     /// </summary>
     public void GenerateGold(float goldCount, Transform enemy)
     {
-        int a = Random.Range(4,7);
-        for (int i = 0; i <=a;i++)
+        int lastCoin = Random.Range(4,7);
+        for (int i = 0; i <=lastCoin;i++)
         {
             Transform tempGold = Instantiate(goldGo).transform;
             tempGold.position = enemy.position + Vector3.up * 0.5f;
