@@ -84,8 +84,8 @@ public class Xi1_Main : MonoBehaviour
         // Each sound gets its own clone of audioSource, which must carry an AudioSource, so
         // overlapping sounds are possible. Clones are destroyed after 5 s, which cuts off longer
         // clips.
-        GameObject temp = Instantiate(audioSource, transform);
-        AudioSource audioSc = temp.GetComponent<AudioSource>();
+        GameObject audioGo = Instantiate(audioSource, transform);
+        AudioSource audioSc = audioGo.GetComponent<AudioSource>();
         if (name == "得分")
         {
             audioSc.clip = defen;
@@ -107,6 +107,6 @@ public class Xi1_Main : MonoBehaviour
         }
 
         audioSc.Play();
-        Destroy(temp, 5);
+        Destroy(audioGo, 5);
     }
 }
