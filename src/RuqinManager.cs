@@ -257,7 +257,6 @@ public class RuqinManager : MonoBehaviour
         Text fillText = choukaTrans.Find("fillText").GetComponent<Text>();
         GameObject ps = choukaTrans.Find("ps").gameObject;
         var tip = choukaTrans.Find("tip");
-        var texts = tip.GetComponent<Text>();
         int choukaFill = PlayerPrefs.GetInt("choukaFill", 0);
         // Every 3 points is added per successful buy and the total is capped at 100. At 100 the
         // button instead grants a fish and resets the meter to 0.
@@ -338,9 +337,9 @@ public class RuqinManager : MonoBehaviour
         // stored prefix other than "null" counts as occupied.
         for (int i = 0; i < 100; i++)
         {
-            string s = PlayerPrefs.GetString("barrackInfo_" + i, "null_1");
-            string t = s.Split('_')[0];
-            if (t != "null")
+            string fishInfo = PlayerPrefs.GetString("barrackInfo_" + i, "null_1");
+            string fishName = fishInfo.Split('_')[0];
+            if (fishName != "null")
             {
                 curCount++;
             }
@@ -411,7 +410,7 @@ public class RuqinManager : MonoBehaviour
             fish.CheckEnemy();
         }
 
-        HideBttleUi(false);
+        HideBattleUi(false);
         ruqinCanvasTrans.Find("Top/PK").gameObject.SetActive(true);
         GameObject.Find("Canvas").transform.Find("Top/gift").gameObject.SetActive(false);
         Button backBtn = ruqinCanvasTrans.Find("Top/PK/backBtn").GetComponent<Button>();
@@ -477,7 +476,7 @@ public class RuqinManager : MonoBehaviour
     {
         // This leaves the battle without settling. The lineup is rebuilt and the camera snaps back
         // to the first pose.
-        HideBttleUi(true);
+        HideBattleUi(true);
         TreasureManager.Instance.UpdateCount();
         ruqinCanvasTrans.Find("Top/PK").gameObject.SetActive(false);
         FormatManager.Instance.ClearAllFish();
@@ -694,7 +693,7 @@ public class RuqinManager : MonoBehaviour
                     }
 
                     HapticManager.Instance.ButtonHaptic();
-                    HideBttleUi(true);
+                    HideBattleUi(true);
                     TreasureManager.Instance.UpdateCount();
                     ruqinCanvasTrans.Find("Top/PK").gameObject.SetActive(false);
                     settlePop.gameObject.SetActive(false);
@@ -787,7 +786,7 @@ public class RuqinManager : MonoBehaviour
     /// show=true restores the preparation UI and show=false hides it for battle; the name says the
     /// reverse of the argument.
     /// </summary>
-    private void HideBttleUi(bool show)
+    private void HideBattleUi(bool show)
     {
         Transform ruqinUi = ruqinCanvasTrans;
         Transform ruqinTop = ruqinUi.Find("Top");
@@ -830,12 +829,12 @@ public class RuqinManager : MonoBehaviour
         Dictionary<int, string> unlockDic = FishBookManager.Instance.fishUnlockLevelDic;
         // Every fish whose unlock level is already below the saved level is marked unlocked. This
         // restores unlocks that Settle would have saved.
-        foreach (var VARIABLE in unlockDic)
+        foreach (var item in unlockDic)
         {
             int level = PlayerPrefs.GetInt("ruqinLevel", 1);
-            if (level > VARIABLE.Key)
+            if (level > item.Key)
             {
-                PlayerPrefs.SetInt(VARIABLE.Value + "_unlock", 1);
+                PlayerPrefs.SetInt(item.Value + "_unlock", 1);
             }
         }
         FishBookManager.Instance.UpdateWavePs();
