@@ -674,7 +674,7 @@ public class ShopManager : MonoBehaviour
 			rotate.DOKill(false);
 			rotate.localEulerAngles = Vector3.zero;
 		});
-		TrainManager.Instance.UpdadteTrainPop();
+		TrainManager.Instance.UpdateTrainPop();
 		if (name == "咸鱼弓兵")
 		{
 			TrainManager.Instance.ShowTrainGuide();

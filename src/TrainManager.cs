@@ -108,7 +108,7 @@ public class TrainManager : MonoBehaviour
 
     private void InitTrainPop()
     {
-        // Rows are created in fishName order. UpdadteTrainPop relies on child index i matching
+        // Rows are created in fishName order. UpdateTrainPop relies on child index i matching
         // fishName[i].
         for (int i = 0; i < fishName.Length; i++)
         {
@@ -131,7 +131,7 @@ public class TrainManager : MonoBehaviour
                 OpenLevelPop(name);
             });
         }
-        UpdadteTrainPop();
+        UpdateTrainPop();
     }
 
     /// <summary>
@@ -139,7 +139,7 @@ public class TrainManager : MonoBehaviour
     /// training stage is unfinished. The top button's tip shows if any unlocked creature has an
     /// unfinished stage.
     /// </summary>
-    public void UpdadteTrainPop()
+    public void UpdateTrainPop()
     {
         bool hasNotFinish = false;
         for (int i = 0; i < fishName.Length; i++)
@@ -442,7 +442,7 @@ public class TrainManager : MonoBehaviour
         Transform fishPosParent = GameObject.Find("Ruqin").transform.Find("Scene").Find("TrainFormat");
         Transform enemyPosParent = GameObject.Find("Ruqin").transform.Find("Scene").Find("EnemyFormat");
 
-        Transform fishParent = FormatManager.Instance.enemyFishParent;
+        Transform enemyFishParent = FormatManager.Instance.enemyFishParent;
 
         tempFormatFishInfo = new Transform[fishPosParent.childCount];
 
@@ -463,7 +463,7 @@ public class TrainManager : MonoBehaviour
             string fishName = info[0];
             int star = int.Parse(info[1]);
             int posIndex = int.Parse(info[2]);
-            Transform fish = Instantiate(fishDic[fishName], fishParent);
+            Transform fish = Instantiate(fishDic[fishName], enemyFishParent);
             fish.position = enemyPosParent.GetChild(posIndex - 1).position;
             // Enemies are turned 180 degrees so they face the player's side.
             fish.eulerAngles += new Vector3(0, 180, 0);
@@ -707,7 +707,7 @@ public class TrainManager : MonoBehaviour
                         {
                             FormatManager.Instance.OnGiftClaim(settleFishName + "_" + 1);
                         }
-                        UpdadteTrainPop();
+                        UpdateTrainPop();
                     }
                     FormatManager.Instance.ClearAllFish();
                     FormatManager.Instance.InitFish();
@@ -801,9 +801,9 @@ public class TrainManager : MonoBehaviour
                     // is killed so it does not keep running on a hidden object.
                     if (inGuide)
                     {
-                        Component c = trainCanvas.Find("finger");
-                        c.gameObject.SetActive(false);
-                        c.DOKill();
+                        Transform finger = trainCanvas.Find("finger");
+                        finger.gameObject.SetActive(false);
+                        finger.DOKill();
                         inGuide = false;
                         trainCanvas.Find("guide").gameObject.SetActive(false);
                     }
@@ -978,18 +978,13 @@ public class TrainManager : MonoBehaviour
                             // Two occupied slots swap both their fish positions and their array
                             // entries. initPos is where the dragged fish started, and
                             // curFormatIndex is its slot.
-                            Vector3 t = initPos;
-                            Vector3 d = curFish.position;
+                            Vector3 curFishPos = curFish.position;
 
-                            int di = curFormatIndex;
-                            int ti = siblingIndex;
+                            curFish.position = initPos;
+                            downFish.position = curFishPos;
 
-
-                            curFish.position = t;
-                            downFish.position = d;
-
-                            tempFormatFishInfo[di] = curFish;
-                            tempFormatFishInfo[ti] = downFish;
+                            tempFormatFishInfo[curFormatIndex] = curFish;
+                            tempFormatFishInfo[siblingIndex] = downFish;
 
                         }
                     }
