@@ -46,24 +46,24 @@ public class RuqinGuideManager : MonoBehaviour {
     public void ShowGuide2()
     {
         HideGuide();
-        var ruqinCanvas = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
+        var down = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
         // Hide these two buttons so the only target is the fight button. ShowGuide6 shows them
         // again.
-        ruqinCanvas.Find("军营").gameObject.SetActive(false);
-        ruqinCanvas.Find("抽卡").gameObject.SetActive(false);
-        var finger=ruqinCanvas.Find("开战").Find("finger").gameObject;
+        down.Find("军营").gameObject.SetActive(false);
+        down.Find("抽卡").gameObject.SetActive(false);
+        var finger=down.Find("开战").Find("finger").gameObject;
         finger.SetActive(true);
         // The finger's label stays hidden here and is switched back on in ShowGuide8.
-        ruqinCanvas.Find("开战").Find("finger").Find("Text").gameObject.SetActive(false);
+        down.Find("开战").Find("finger").Find("Text").gameObject.SetActive(false);
         tempGuides.Add(finger);
         PlayerPrefs.SetInt("ruqinGuideIndex", 2);
     }
 
     public void ShowGuide3()
     {
-        var ruqinCanvas = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Top").Find("backBtn").Find("finger").gameObject;
-        ruqinCanvas.SetActive(true);
-        tempGuides.Add(ruqinCanvas);
+        var finger = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Top").Find("backBtn").Find("finger").gameObject;
+        finger.SetActive(true);
+        tempGuides.Add(finger);
         PlayerPrefs.SetInt("ruqinGuideIndex", 3);
     }
 
@@ -93,18 +93,18 @@ public class RuqinGuideManager : MonoBehaviour {
     public void ShowGuide6()
     {
         HideGuide();
-        var ruqinCanvas = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
-        ruqinCanvas.Find("军营").gameObject.SetActive(true);
-        ruqinCanvas.Find("抽卡").gameObject.SetActive(true);
+        var down = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
+        down.Find("军营").gameObject.SetActive(true);
+        down.Find("抽卡").gameObject.SetActive(true);
         // From() tweens the scale from 0 up to the current scale, so each button pops in over half
         // a second.
-        ruqinCanvas.Find("军营").DOScale(0, .5f).From().SetEase(Ease.OutBack);
-        ruqinCanvas.Find("抽卡").DOScale(0, .5f).From().SetEase(Ease.OutBack).OnComplete(() => {
+        down.Find("军营").DOScale(0, .5f).From().SetEase(Ease.OutBack);
+        down.Find("抽卡").DOScale(0, .5f).From().SetEase(Ease.OutBack).OnComplete(() => {
             // The 100 reward is granted only after the second pop-in completes, so it is lost if
             // the tween is killed first.
             MoneyManager.Instance.GetBone(100f);
         });
-        var finger = ruqinCanvas.Find("抽卡").Find("finger").gameObject;
+        var finger = down.Find("抽卡").Find("finger").gameObject;
         finger.SetActive(true);
         tempGuides.Add(finger);
         PlayerPrefs.SetInt("ruqinGuideIndex", 6);
@@ -113,19 +113,19 @@ public class RuqinGuideManager : MonoBehaviour {
     public void ShowGuide7()
     {
         HideGuide();
-        var ruqinCanvas = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("mergeFinger").gameObject;
-        ruqinCanvas.SetActive(true);
-        tempGuides.Add(ruqinCanvas);
+        var mergeFinger = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("mergeFinger").gameObject;
+        mergeFinger.SetActive(true);
+        tempGuides.Add(mergeFinger);
         PlayerPrefs.SetInt("ruqinGuideIndex", 7);
     }
 
     public void ShowGuide8()
     {
         HideGuide();
-        var jinxingjieduan = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
-        var finger=jinxingjieduan.Find("开战").Find("finger").gameObject;
+        var down = GameObject.Find("Canvas").transform.Find("RuqinCanvas").Find("Down");
+        var finger=down.Find("开战").Find("finger").gameObject;
         finger.SetActive(true);
-        jinxingjieduan.Find("开战").Find("finger").Find("Text").gameObject.SetActive(true);
+        down.Find("开战").Find("finger").Find("Text").gameObject.SetActive(true);
         tempGuides.Add(finger);
         PlayerPrefs.SetInt("ruqinGuideIndex", 8);
     }
