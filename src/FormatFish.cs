@@ -13,7 +13,7 @@ public class FormatFish : MonoBehaviour
     private bool inDeath = false;
     private int star;
     public string fishName;
-    private float attackDistanceDic;
+    private float attackDistance;
     private Transform psParent;
     private Dictionary<string, int> skillCountDic;
     private int attackCount = 0;
@@ -51,7 +51,7 @@ public class FormatFish : MonoBehaviour
         inSlowDown = false;
         inFrozen = false;
         inDizz = false;
-        attackDistanceDic = FormatManager.Instance.attackDistanceDic[fishName];
+        attackDistance = FormatManager.Instance.attackDistanceDic[fishName];
         this.health = health;
         this.attack = attack;
         this.attackSpeed = attackSpeed;
@@ -69,10 +69,10 @@ public class FormatFish : MonoBehaviour
     /// Scales health and attack once. The casts truncate, so 105 × 1.5 gives 157. maxHealth follows
     /// health, but the speed caps do not change.
     /// </summary>
-    public void InitAdd(float addtion)
+    public void InitAdd(float addition)
     {
-        health = (int)(health * addtion);
-        attack = (int)(attack * addtion);
+        health = (int)(health * addition);
+        attack = (int)(attack * addition);
         maxHealth = health;
     }
 
@@ -358,7 +358,7 @@ public class FormatFish : MonoBehaviour
         }
         // The Rigidbody stays kinematic whenever the fish is not moving, so collisions from others
         // cannot push it while it attacks or idles.
-        Rigidbody rig = transform.transform.GetComponent<Rigidbody>();
+        Rigidbody rig = transform.GetComponent<Rigidbody>();
         if (target != null && target.Count > 0 && target[0] != null)
         {
             rig.isKinematic = false;
@@ -370,11 +370,11 @@ public class FormatFish : MonoBehaviour
             {
                 if (target != null && target.Count > 0 && target[0] != null)
                 {
-                    Vector3 tempTarget = (target[0].position - transform.position).normalized;
-                    transform.right = tempTarget;
-                    // attackDistanceDic is a per-type range from FormatManager. Being inside it
+                    Vector3 targetDir = (target[0].position - transform.position).normalized;
+                    transform.right = targetDir;
+                    // attackDistance is a per-type range from FormatManager. Being inside it
                     // switches the fish from moving to attacking.
-                    if (Vector3.Distance(target[0].position, transform.position) < attackDistanceDic)
+                    if (Vector3.Distance(target[0].position, transform.position) < attackDistance)
                     {
                         // 攻击
                         moveTime = 0;
@@ -410,7 +410,7 @@ public class FormatFish : MonoBehaviour
                     }
                     else
                     {
-                        Vector3 velocity = tempTarget * Time.deltaTime * moveSpeed;
+                        Vector3 velocity = targetDir * Time.deltaTime * moveSpeed;
                         // Moves only on the horizontal plane, so the y component of the direction
                         // is ignored.
                         rig.MovePosition(transform.position + new Vector3(velocity.x, 0, velocity.z));
@@ -1362,18 +1362,18 @@ public class FormatFish : MonoBehaviour
         // Destroy takes effect at the end of the frame, so transform is still usable for placing
         // the soul effect below.
         Destroy(gameObject);
-        GameObject tempObj;
+        GameObject soulPs;
         if (isSelf)
         {
-            tempObj = RuqinManager.Instance.soulPs;
+            soulPs = RuqinManager.Instance.soulPs;
         }
         else
         {
-            tempObj = RuqinManager.Instance.soulPsEnemy;
+            soulPs = RuqinManager.Instance.soulPsEnemy;
         }
         // The soul effect appears 2 units above the body, and a different effect is used for each
         // side.
-        Instantiate(tempObj, RuqinManager.Instance.psParent).transform.position = transform.position + Vector3.up * 2;
+        Instantiate(soulPs, RuqinManager.Instance.psParent).transform.position = transform.position + Vector3.up * 2;
     }
 
     private void InitSkillDic()
