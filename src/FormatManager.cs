@@ -321,7 +321,7 @@ public class FormatManager : MonoBehaviour
         int ruqinLevel = PlayerPrefs.GetInt("ruqinLevel", 1);
 
         List<string> enemyInfo;
-        float star;
+        float addition;
 
         // The last 20 rows of enemyDic are kept back for the repeating cycle. Only the rows before
         // them map one-to-one onto levels.
@@ -330,61 +330,61 @@ public class FormatManager : MonoBehaviour
         if (ruqinLevel <= perLevel)
         {
             enemyInfo = enemyDic[ruqinLevel - 1];
-            star = 1;
+            addition = 1;
 
             // Stepped multiplier by level band, passed to every enemy's InitAdd after spawning.
             // Level 19 gets 1, level 20 gets 1.3 and level 80 and above gets 2.5.
             if (ruqinLevel < 20)
             {
-                star = 1;
+                addition = 1;
             }
             else if (ruqinLevel < 30)
             {
-                star = 1.3f;
+                addition = 1.3f;
             }
             else if (ruqinLevel < 35)
             {
-                star = 1.4f;
+                addition = 1.4f;
             }
             else if (ruqinLevel < 40)
             {
-                star = 1.6f;
+                addition = 1.6f;
             }
             else if (ruqinLevel < 45)
             {
-                star = 1.7f;
+                addition = 1.7f;
             }
             else if (ruqinLevel < 50)
             {
-                star = 1.8f;
+                addition = 1.8f;
             }
             else if (ruqinLevel < 55)
             {
-                star = 1.9f;
+                addition = 1.9f;
             }
             else if (ruqinLevel < 60)
             {
-                star = 2;
+                addition = 2;
             }
             else if (ruqinLevel < 65)
             {
-                star = 2.1f;
+                addition = 2.1f;
             }
             else if (ruqinLevel < 70)
             {
-                star = 2.2f;
+                addition = 2.2f;
             }
             else if (ruqinLevel < 75)
             {
-                star = 2.3f;
+                addition = 2.3f;
             }
             else if (ruqinLevel < 80)
             {
-                star = 2.4f;
+                addition = 2.4f;
             }
             else
             {
-                star = 2.5f;
+                addition = 2.5f;
             }
         }
         else
@@ -403,7 +403,7 @@ public class FormatManager : MonoBehaviour
 
             // Enemy scale keeps climbing after the table runs out: 2.5 plus 0.05 per level past
             // perLevel. For example, 10 levels past it gives 2.5 + 0.5 = 3.0.
-            star = (ruqinLevel - perLevel) * 0.05f + 1f + 1.5f;
+            addition = (ruqinLevel - perLevel) * 0.05f + 1f + 1.5f;
 
 
         }
@@ -430,7 +430,7 @@ public class FormatManager : MonoBehaviour
         FormatFish[] fishArray = enemyFishParent.GetComponentsInChildren<FormatFish>();
         foreach (FormatFish f in fishArray)
         {
-            f.InitAdd(star);
+            f.InitAdd(addition);
         }
 
     }
@@ -820,11 +820,11 @@ public class FormatManager : MonoBehaviour
                     FormatCell cell = hit.transform.GetComponent<FormatCell>();
                     Transform fish = cell.fish;
 
-                   int formatIndex = downCell.formatIndex;
-                    int downformat = cell.formatIndex;
+                   int downIndex = downCell.formatIndex;
+                    int upIndex = cell.formatIndex;
 
-                  string downStarFishInfo = PlayerPrefs.GetString("formatInfo_" + formatIndex, "null_1");
-                    string starFishInfo= PlayerPrefs.GetString("formatInfo_" + downformat, "null_1");
+                  string downStarFishInfo = PlayerPrefs.GetString("formatInfo_" + downIndex, "null_1");
+                    string upStarFishInfo= PlayerPrefs.GetString("formatInfo_" + upIndex, "null_1");
 
                     Vector3 downPos = initPos;
 
@@ -836,7 +836,7 @@ public class FormatManager : MonoBehaviour
                         {
                             downFish.position = initPos;
                         }
-                        else if (downStarFishInfo == starFishInfo)
+                        else if (downStarFishInfo == upStarFishInfo)
                         {
                             string[] infoArr = downStarFishInfo.Split('_');
                             int star = int.Parse(infoArr[1]);
@@ -844,9 +844,9 @@ public class FormatManager : MonoBehaviour
                             // were.
                             if (star < 5)
                             {
-                                PlayerPrefs.SetString("formatInfo_" + formatIndex, "null_1");
+                                PlayerPrefs.SetString("formatInfo_" + downIndex, "null_1");
                                 downCell.fish = null;
-                                PlayerPrefs.SetString("formatInfo_" + downformat, infoArr[0] + "_" + (star + 1));
+                                PlayerPrefs.SetString("formatInfo_" + upIndex, infoArr[0] + "_" + (star + 1));
                                 // Both cells are locked until the tween finishes, so they can't be
                                 // picked up mid-merge.
                                 cell.inMerge = true;
@@ -884,8 +884,8 @@ public class FormatManager : MonoBehaviour
                             downCell.fish.position = upPos;
                             cell.fish = downFish;
                             downCell.fish = fish;
-                            PlayerPrefs.SetString("formatInfo_" + formatIndex, starFishInfo);
-                            PlayerPrefs.SetString("formatInfo_" + downformat, downStarFishInfo);
+                            PlayerPrefs.SetString("formatInfo_" + downIndex, upStarFishInfo);
+                            PlayerPrefs.SetString("formatInfo_" + upIndex, downStarFishInfo);
                         }
                     }
                     else
@@ -894,9 +894,9 @@ public class FormatManager : MonoBehaviour
                         // source.
                         Vector3 dropPos = cell.transform.position;
                         downFish.position = dropPos;
-                        PlayerPrefs.SetString("formatInfo_" + downformat, downStarFishInfo);
+                        PlayerPrefs.SetString("formatInfo_" + upIndex, downStarFishInfo);
                         cell.fish = downCell.fish;
-                        PlayerPrefs.SetString("formatInfo_" + formatIndex, "null_1");
+                        PlayerPrefs.SetString("formatInfo_" + downIndex, "null_1");
                         downCell.fish = null;
                     }
 
