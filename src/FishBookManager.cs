@@ -300,7 +300,7 @@ public class FishBookManager : MonoBehaviour
     /// </summary>
     public void UpdateWavePs()
     {
-        var click = false;
+        var showPs = false;
         var cell = fishBookPop.Find("content").Find("view").Find("viewport").Find("content");
 
         for (int i = 0; i < cell.childCount; i++)
@@ -313,12 +313,12 @@ public class FishBookManager : MonoBehaviour
 
             if(isUnlock && !isDiamondClaim)
             {
-                click = true;
+                showPs = true;
                 break;
             }
         }
 
-        BuildManager.Instance.build_ruqinBook.Find("Go").Find("ps").gameObject.SetActive(click);
+        BuildManager.Instance.build_ruqinBook.Find("Go").Find("ps").gameObject.SetActive(showPs);
 
     }
 
@@ -395,7 +395,7 @@ public class FishBookManager : MonoBehaviour
     /// </summary>
     public string GetRateFishName(int rate)
     {
-        List<string> putongRateArray = new List<string>();
+        List<string> rateArray = new List<string>();
 
         for (int i = 0; i < fishRate.Length; i++)
         {
@@ -405,16 +405,16 @@ public class FishBookManager : MonoBehaviour
                 // once, because the else if skips the second check.
                 if (PlayerPrefs.GetInt(fishName[i] + "_unlock", 0) == 1)
                 {
-                    putongRateArray.Add(fishName[i]);
+                    rateArray.Add(fishName[i]);
                 }
                 else if(fishName[i] == "鱼骑士" || fishName[i] == "寒冰鱼")
                 {
-                    putongRateArray.Add(fishName[i]);
+                    rateArray.Add(fishName[i]);
                 }
             }
         }
 
-        return putongRateArray[UnityEngine.Random.Range(0, putongRateArray.Count)];
+        return rateArray[UnityEngine.Random.Range(0, rateArray.Count)];
     }
 
     /// <summary>
