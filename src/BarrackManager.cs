@@ -165,7 +165,7 @@ public class BarrackManager : MonoBehaviour
     /// </summary>
     private IEnumerator CheckMoveInIe(string fishInfo)
     {
-        Transform fish = Instantiate(barrackCell, canvasPop).transform;
+        Transform fish = Instantiate(barrackCell, canvasPop);
         // The copy is display-only, so its BarrackCell is removed to keep it out of merge checks.
         Destroy(fish.GetComponent<BarrackCell>());
         string[] info = fishInfo.Split('_');
@@ -271,7 +271,7 @@ public class BarrackManager : MonoBehaviour
                                   Screen.height * 1f / Screen.width * 375, 0);
                     mergeInfo.localPosition = localPos + Vector3.up * 150;
 
-                    newUi.position = mergeInfo.position + mergeInfo.transform.up * -0.07f;
+                    newUi.position = mergeInfo.position + mergeInfo.up * -0.07f;
 
                     // Highlights the formation slot under the pointer, switching the outline only
                     // when the slot changes.
@@ -372,7 +372,7 @@ public class BarrackManager : MonoBehaviour
                                           Screen.height * 1f / Screen.width * 375, 0);
                             mergeInfo.localPosition = localPos + Vector3.up * 150;
 
-                            newUi.position = mergeInfo.position + mergeInfo.transform.up * -0.07f;
+                            newUi.position = mergeInfo.position + mergeInfo.up * -0.07f;
 
                             // Marks formation units and stored cells with the identical name and
                             // star as merge targets.
@@ -512,7 +512,7 @@ public class BarrackManager : MonoBehaviour
                             Destroy(curCell.gameObject);
                             Destroy(downFish.gameObject);
                             newUi.SetParent(nextCell.transform);
-                            newUi.transform.DOLocalMove(Vector3.zero, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
+                            newUi.DOLocalMove(Vector3.zero, 0.3f).SetEase(Ease.InBack).OnComplete(() =>
                             {
                                 Destroy(newUi.gameObject);
                                 nextCell.transform.Find("star").Find("count").GetComponent<Text>().text =
