@@ -1391,12 +1391,12 @@ public class FormatFish : MonoBehaviour
 
     bool CikeReplace(ref int dir)
     {
-        Collider[] fs = Physics.OverlapSphere(transform.position, 0.11f);
-        for (int i = 0; i < fs.Length; i++)
+        Collider[] colliders = Physics.OverlapSphere(transform.position, 0.11f);
+        for (int i = 0; i < colliders.Length; i++)
         {
-            if (fs[i].GetComponent<FormatFish>() != null && fs[i].gameObject != gameObject)
+            if (colliders[i].GetComponent<FormatFish>() != null && colliders[i].gameObject != gameObject)
             {
-                transform.position = fs[i].transform.position + Vector3.right * 1.1f * dir + new Vector3(0, 0, Random.Range(-1.1f, 1.1f));
+                transform.position = colliders[i].transform.position + Vector3.right * 1.1f * dir + new Vector3(0, 0, Random.Range(-1.1f, 1.1f));
                 return true;
             }
         }
