@@ -84,7 +84,7 @@ public class BuildManager : MonoBehaviour
 
 	private double[] kaoyuMax;
 
-	private double[] kaoyUpgradePrice;
+	private double[] kaoyuUpgradePrice;
 
 	private double[] zhuyuXiaolv;
 
@@ -126,7 +126,7 @@ public class BuildManager : MonoBehaviour
 		cishenUpgradePrice = GameData.Instance.cishenUpgradePrice;
 		kaoyuXiaolv = GameData.Instance.kaoyuXiaolv;
 		kaoyuMax = GameData.Instance.kaoyuMax;
-		kaoyUpgradePrice = GameData.Instance.kaoyuUpgradePrice;
+		kaoyuUpgradePrice = GameData.Instance.kaoyuUpgradePrice;
 		zhuyuXiaolv = GameData.Instance.zhuyuXiaolv;
 		zhuyuMax = GameData.Instance.zhuyuMax;
 		zhuyuUpgradePrice = GameData.Instance.zhuyuUpgradePrice;
@@ -443,7 +443,7 @@ public class BuildManager : MonoBehaviour
 		string[] name = new string[3] { "大锤刺身", "炭烤烧鱼", "水壶煮鱼" };
 		List<double[]> xiaolvList = new List<double[]> { cishenXiaolv, kaoyuXiaolv, zhuyuXiaolv };
 		List<double[]> maxList = new List<double[]> { cishenMax, kaoyuMax, zhuyuMax };
-		List<double[]> priceList = new List<double[]> { cishenUpgradePrice, kaoyUpgradePrice, zhuyuUpgradePrice };
+		List<double[]> priceList = new List<double[]> { cishenUpgradePrice, kaoyuUpgradePrice, zhuyuUpgradePrice };
 		MainManager.Instance.popCount++;
 		buildUpgradePop.gameObject.SetActive(value: true);
 		Transform content = buildUpgradePop.Find("content");
