@@ -268,16 +268,16 @@ public class BuildManager : MonoBehaviour
 		}
 		// The pile reaching 14 gives 5 flyers. The other case that gets here (equal counts, from
 		// InitFishFood or an unchanged load) gives 2.
-		int count2 = 2;
+		int flyerCount = 2;
 		if (nextFoodCount >= 14 && nextFoodCount > curFoodCount)
 		{
-			count2 = 5;
+			flyerCount = 5;
 		}
 		else if (nextFoodCount > 2 && nextFoodCount == curFoodCount)
 		{
-			count2 = 2;
+			flyerCount = 2;
 		}
-		for (int k = 0; k < count2; k++)
+		for (int k = 0; k < flyerCount; k++)
 		{
 			yield return new WaitForSeconds(0.2f);
 			// Flyers alternate between the left and right spots, and each pair sits
@@ -553,8 +553,8 @@ public class BuildManager : MonoBehaviour
 				upgradeBtn.gameObject.SetActive(value: false);
 			}
 			maxLevelText.text = "lv." + level;
-			double price2 = priceList[index][level - 1];
-			priceText.text = Conversion.StringUnit(price2);
+			double price = priceList[index][level - 1];
+			priceText.text = Conversion.StringUnit(price);
 		}
 	}
 
@@ -1059,20 +1059,20 @@ public class BuildManager : MonoBehaviour
 			{
 				tip.gameObject.SetActive(value: false);
 			}
-			double delta2 = addCount;
+			double addDelta = addCount;
 			// With isAdd, any amount that would push translateCur past the level's max is refused
 			// and returned, so the caller keeps it. Example: max 100, cur 90, add 25 gives
 			// overflow 15, cur becomes 100 and 15 is returned.
-			double overFlow2 = delta2 + translateCur[index] - curMax;
-			if (overFlow2 > 0.0)
+			double addOverFlow = addDelta + translateCur[index] - curMax;
+			if (addOverFlow > 0.0)
 			{
-				delta2 -= overFlow2;
-				translateCur[index] += delta2;
+				addDelta -= addOverFlow;
+				translateCur[index] += addDelta;
 				UpdateTranslate(index);
 				ES3.Save(translateCurType[index], translateCur[index]);
-				return overFlow2;
+				return addOverFlow;
 			}
-			translateCur[index] += delta2;
+			translateCur[index] += addDelta;
 			ES3.Save(translateCurType[index], translateCur[index]);
 			UpdateTranslate(index);
 			return 0.0;
