@@ -53,7 +53,7 @@ public class BoatManManager : MonoBehaviour
         
         boatPackage = transform.Find("packageParent");
 
-        UpdatechuanfuLevel();
+        UpdateChuanfuLevel();
 
         curCount_yh = ES3.Load<double>("chuanfuCurCount",0);
         
@@ -114,7 +114,7 @@ public class BoatManManager : MonoBehaviour
         
     }
 
-    public void UpdatechuanfuLevel()
+    public void UpdateChuanfuLevel()
     {
         // Defaults to level one when nothing is saved, so the capacity lookup never uses index -1.
         chuanfuLevel_yh = PlayerPrefs.GetInt("chuanfuLevel", 1);

@@ -671,7 +671,7 @@ public class BuildManager : MonoBehaviour
 					UpdateChuanfuInfo();
 					TaskManager.Instance.UpdateTask();
 					TTADManager.Instance.BuildingUpgrade("船夫", chuanfuLevel + 1);
-					BoatManManager.Instance.UpdatechuanfuLevel();
+					BoatManManager.Instance.UpdateChuanfuLevel();
 					if (PlayerPrefs.GetInt("cishenGuide", 0) == 3)
 					{
 						PlayerPrefs.SetInt("cishenGuide", 4);
