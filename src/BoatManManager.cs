@@ -131,10 +131,10 @@ public class BoatManManager : MonoBehaviour
         count.text = Conversion.StringUnit(curCount)+"/"+ Conversion.StringUnit(maxCount);
         // Fills eight package slots in proportion to the load, e.g. 300 of 1000 gives floor(2.4) =
         // 2 visible boxes; a full boat shows all eight.
-        int l = Mathf.FloorToInt((float)(curCount / maxCount * 8));
+        int visibleCount = Mathf.FloorToInt((float)(curCount / maxCount * 8));
         for (int i = 0; i < packageParent.childCount; i++)
         {
-            packageParent.GetChild(i).gameObject.SetActive(i<l);
+            packageParent.GetChild(i).gameObject.SetActive(i<visibleCount);
         }
     }
 
