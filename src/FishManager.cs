@@ -39,8 +39,8 @@ public class FishManager : MonoBehaviour
 
         int[] types = GetFishType();
         //1红 2灰 3金 4透明 int沉鱼数量
-        int gridCount = (int)(types[1] + types[2]);
-        GenerateFish(gridCount);
+        int existCount = types[1] + types[2];
+        GenerateFish(existCount);
         ReFatFish();
 
         int fuluCount = PlayerPrefs.GetInt("fuluFishCount", 0);
@@ -135,9 +135,9 @@ public class FishManager : MonoBehaviour
     public bool CheckCouldGenerateFish()
     {
         int[] types = GetFishType();
-        int myCount = (int)(types[1] + types[2]);
-        int times = GetFishMaxCount();
-        return myCount < times;
+        int myCount = types[1] + types[2];
+        int maxCount = GetFishMaxCount();
+        return myCount < maxCount;
     }
     //修改fish表皮 改变最大属下 实时改变属下
     public void UpdateFishSkin()
@@ -149,24 +149,25 @@ public class FishManager : MonoBehaviour
         for (int i = 0; i < allFish.Count; i++)
         {
             Transform bodyParent = allFish[i].Find("FishSkin");
-            int dd;
+            int skinIndex;
 
             // Base fish come first in allFish and use the previous skin index. Tupo fish use the
             // current tier's index. At tier 1 a base fish gets index 0, and a tupo fish gets index
             // 1.
             if (i < base_fish_count)//基础的 要-1
             {
-                dd = fishType - 1;
+                skinIndex = fishType - 1;
             }
             else
             {
-                dd = fishType;
+                skinIndex = fishType;
             }
-            allFish[i].GetComponent<FishCell>().SetTizhongMax(yurouMax[dd]);
-            // Each FishSkin child is one skin. Only the child whose index matches dd stays active.
+            allFish[i].GetComponent<FishCell>().SetTizhongMax(yurouMax[skinIndex]);
+            // Each FishSkin child is one skin. Only the child whose index matches skinIndex stays
+            // active.
             for (int j = 0; j < bodyParent.childCount; j++)
             {
-                bodyParent.GetChild(j).gameObject.SetActive(j == dd);
+                bodyParent.GetChild(j).gameObject.SetActive(j == skinIndex);
             }
         }
         //俘虏鱼也要实时改变属下
@@ -430,9 +431,9 @@ public class FishManager : MonoBehaviour
         int fatCount = GetFatCount();
         int fatCountFulu = GetFatCountFulu();
 
-        // GetCount is filled by FishHuishouBack below, through the local function's capture,
+        // yurouCount is filled by FishHuishouBack below, through the local function's capture,
         // before it is saved or shown.
-        double GetCount = 0;
+        double yurouCount = 0;
         int speedAdd = 1;
         //肉饼加速
         if (BuffManager.Instance.isInBuffDic["woniu"])
@@ -446,21 +447,21 @@ public class FishManager : MonoBehaviour
         //更新渔堂食物
        
         double hasFood = ES3.Load("foodCount", (double)0);
-        ES3.Save("foodCount", hasFood + GetCount);
+        ES3.Save("foodCount", hasFood + yurouCount);
         //更新肉饼任务
         if (TaskManager.Instance.inYurouTask)
         {
             
-            ES3.Save("taskYurou", ES3.Load("taskYurou", (double)0) + GetCount);
+            ES3.Save("taskYurou", ES3.Load("taskYurou", (double)0) + yurouCount);
             TaskManager.Instance.UpdateTask();
         }
-        if (hasFood + GetCount > 750)
+        if (hasFood + yurouCount > 750)
         {
             BuffManager.Instance.ShowBuffGuide("ice");
         }
 
         TopManager.Instance.UpdateFood();
-        MoneyManager.Instance.ShowGoldTip(GetCount, "yurou");
+        MoneyManager.Instance.ShowGoldTip(yurouCount, "yurou");
         StartCoroutine(Delay(1f, () =>
         {
             if (PlayerPrefs.GetInt("unlockRuqin", 0) == 1)
@@ -480,7 +481,7 @@ public class FishManager : MonoBehaviour
             foreach (var one in list)
             {
                 //加上鱼的体重
-                GetCount += one.GetComponent<FishCell>().GetFoodCount();
+                yurouCount += one.GetComponent<FishCell>().GetFoodCount();
                 // The layer is reset to 0 during the trip and set back to 11 only 0.7 s after
                 // physics returns. This keeps the fish out of layer-based interactions while it
                 // moves.
