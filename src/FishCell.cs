@@ -103,7 +103,7 @@ public class FishCell : MonoBehaviour
                 }
                 transform.DOScale(curSize, 0.1f).SetEase(Ease.Linear);
 
-                GameObject _tagObj = Instantiate(leavesPs, transform.position + Vector3.up * 1 + transform.forward * 1, leavesPs.transform.rotation);//生成食物残渣
+                Instantiate(leavesPs, transform.position + Vector3.up * 1 + transform.forward * 1, leavesPs.transform.rotation);//生成食物残渣
                 DelaySave_size();
 
                 HapticManager.Instance.FishHaptic();//震动
