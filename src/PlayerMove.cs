@@ -95,10 +95,10 @@ public class PlayerMove : MonoBehaviour {
         float tempDistance = shootDistance;
         for (int i = 0; i < enemyList.Length; i++)
         {
-            float a = Vector3.Distance(transform.position, enemyList[i].transform.position);
-            if (a < tempDistance)
+            float distance = Vector3.Distance(transform.position, enemyList[i].transform.position);
+            if (distance < tempDistance)
             {
-                tempDistance = a;
+                tempDistance = distance;
                 tempEnemy = enemyList[i].transform;
             }
         }
@@ -122,10 +122,10 @@ public class PlayerMove : MonoBehaviour {
         float tempDistance = shootDistance;
         for(int i=0;i< enemyList.Length;i++)
         {
-            float a = Vector3.Distance(transform.position, enemyList[i].transform.position);
-            if(a< tempDistance)
+            float distance = Vector3.Distance(transform.position, enemyList[i].transform.position);
+            if(distance< tempDistance)
             {
-                tempDistance = a;
+                tempDistance = distance;
                 tempEnemy = enemyList[i].transform;
             }
         }
