@@ -73,8 +73,8 @@ public class WalkManManager : MonoBehaviour
                 if (curIndex==0)
                 {
                     //碾压
-                    int id = banzhuanLevel_yh;
-                    double bigCount = banzhuanCount[id - 1];
+                    int banzhuanLevel = banzhuanLevel_yh;
+                    double bigCount = banzhuanCount[banzhuanLevel - 1];
                     double curCount = curCount_yh;
                     double itemCount = ES3.Load<double>("foodCount", 0);
                     // Remaining capacity caps the load. With capacity 100, 30 carried and 90 in
