@@ -33,10 +33,10 @@ public class WaterBuffCell : MonoBehaviour
         fill = Instantiate(WaterBuffManager.Instance.buffFill);
         fill.position = new Vector3(transform.position.x,fill.position.y, transform.position.z);
         Material fillMat = fill.Find("fill").GetComponent<SpriteRenderer>().material;
-        float myValue = 360;
+        float arcValue = 360;
         float time = 1.5f;
-        DOTween.To(() => myValue, (x) => myValue = x, 0, time).OnUpdate(()=> {
-            fillMat.SetFloat("_Arc2", myValue);
+        DOTween.To(() => arcValue, (x) => arcValue = x, 0, time).OnUpdate(()=> {
+            fillMat.SetFloat("_Arc2", arcValue);
         }).SetEase(Ease.Linear);
         yield return new WaitForSeconds(time);
         if (fill != null)

@@ -120,10 +120,10 @@ public class WaterBuffManager : MonoBehaviour
 
     Vector3 GetBirthPos()
     {
-        Vector3 temp = rightPos.position - leftPos.position;
+        Vector3 range = rightPos.position - leftPos.position;
         // Random point in the box between the two markers on x and z. The prefab keeps its own
         // height.
-        return leftPos.position + new Vector3(Random.Range(0, temp.x), 0, Random.Range(0, temp.z));
+        return leftPos.position + new Vector3(Random.Range(0, range.x), 0, Random.Range(0, range.z));
     }
 
 
