@@ -47,7 +47,7 @@ public class SeaweedManager : MonoBehaviour
 
         reviveCount = 0;
         GenerateSeaweed(false);
-        StartCoroutine(SaveSeeweadIe());
+        StartCoroutine(SaveSeaweedIe());
         // Started by name so ClearReviveList can stop and restart it with StopCoroutine(string).
         StartCoroutine("SaveSeeweadReviveIe");
 
@@ -142,7 +142,7 @@ public class SeaweedManager : MonoBehaviour
         }
     }
 
-    IEnumerator SaveSeeweadIe()
+    IEnumerator SaveSeaweedIe()
     {
         while (true)
         {
