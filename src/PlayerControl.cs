@@ -308,11 +308,11 @@ public class PlayerControl : MonoBehaviour
         if (minDis < 8f)
         {
             buffList[index].GetComponent<WaterBuffCell>().StartTime();
-            StartCoroutine(AnTon());
+            StartCoroutine(CancelOnPress());
 
             curBuffTrans = buffList[index];
 
-            IEnumerator AnTon()
+            IEnumerator CancelOnPress()
             {
                 // Skips one frame before polling input.
                 yield return null;
