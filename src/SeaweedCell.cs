@@ -14,7 +14,7 @@ public class SeaweedCell : MonoBehaviour
     /// </summary>
     readonly float scale = 8;
 
-    string index;
+    string key;
     int reviveTime;
     float exp;
     double tizhong;
@@ -26,9 +26,9 @@ public class SeaweedCell : MonoBehaviour
     bool OnUpgrading;
     float delaySaveScaleValue;
 
-    public void Init(string str, float exp, double tizhong, double health)
+    public void Init(string key, float exp, double tizhong, double health)
     {
-        index = str;
+        this.key = key;
         this.exp = exp;
         this.tizhong = tizhong;
         this.health = health;
@@ -45,11 +45,11 @@ public class SeaweedCell : MonoBehaviour
         if (OnUpgrading)
         {
             transform.localScale = new Vector3(scale, scale, scale);
-            PlayerPrefs.SetInt(index, 0);
+            PlayerPrefs.SetInt(key, 0);
             remainHealth = health;
             return;
         }
-        int reviveTime = PlayerPrefs.GetInt(index, 0);
+        int reviveTime = PlayerPrefs.GetInt(key, 0);
         int offlineSeconds = TimeManager.Instance.GetOfflineSeconds();
         // Time away counts toward regrowth, so a saved 100 s with 40 s offline leaves 60 s.
         reviveTime = reviveTime - offlineSeconds;
@@ -59,11 +59,11 @@ public class SeaweedCell : MonoBehaviour
             transform.localScale = Vector3.zero;
             GetComponent<Collider>().enabled = false;
             StartCoroutine(ReviveIe(reviveTime));
-            PlayerPrefs.SetInt(index, reviveTime);
+            PlayerPrefs.SetInt(key, reviveTime);
         }
         else
         {
-            float scaleValue = PlayerPrefs.GetFloat(index + "_scale", scale);
+            float scaleValue = PlayerPrefs.GetFloat(key + "_scale", scale);
             // A saved height of 0 is restored as full-grown.
             if (scaleValue > 0)
             {
@@ -74,7 +74,7 @@ public class SeaweedCell : MonoBehaviour
                 transform.localScale = new Vector3(scale, scale, scale);
             }
 
-            PlayerPrefs.SetInt(index, 0);
+            PlayerPrefs.SetInt(key, 0);
         }
         // Health is rebuilt from the restored height, e.g. height 4 of 8 gives half health.
         remainHealth = health * (transform.localScale.y / scale);
@@ -109,7 +109,7 @@ public class SeaweedCell : MonoBehaviour
             SeaweedManager.Instance.seaweedReviveList.Remove(reviveAction);
             reviveAction = () =>
             {
-                PlayerPrefs.SetInt(index, t);
+                PlayerPrefs.SetInt(key, t);
                 if (t <= 0)
                 {
                     delaySaveScaleValue = scale;
@@ -202,7 +202,7 @@ public class SeaweedCell : MonoBehaviour
         SeaweedManager.Instance.seaweedSaveList.Remove(saveAction);
         saveAction = () =>
         {
-            PlayerPrefs.SetFloat(index + "_scale", delaySaveScaleValue);
+            PlayerPrefs.SetFloat(key + "_scale", delaySaveScaleValue);
         };
         SeaweedManager.Instance.seaweedSaveList.Add(saveAction);
     }
