@@ -53,7 +53,7 @@ public class BoatManManager : MonoBehaviour
         
         boatPackage = transform.Find("packageParent");
 
-        UpdatechuanfuLevel();
+        UpdateChuanfuLevel();
 
         curCount_yh = ES3.Load<double>("chuanfuCurCount",0);
         
@@ -114,7 +114,7 @@ public class BoatManManager : MonoBehaviour
         
     }
 
-    public void UpdatechuanfuLevel()
+    public void UpdateChuanfuLevel()
     {
         // Defaults to level one when nothing is saved, so the capacity lookup never uses index -1.
         chuanfuLevel_yh = PlayerPrefs.GetInt("chuanfuLevel", 1);
@@ -131,10 +131,10 @@ public class BoatManManager : MonoBehaviour
         count.text = Conversion.StringUnit(curCount)+"/"+ Conversion.StringUnit(maxCount);
         // Fills eight package slots in proportion to the load, e.g. 300 of 1000 gives floor(2.4) =
         // 2 visible boxes; a full boat shows all eight.
-        int l = Mathf.FloorToInt((float)(curCount / maxCount * 8));
+        int visibleCount = Mathf.FloorToInt((float)(curCount / maxCount * 8));
         for (int i = 0; i < packageParent.childCount; i++)
         {
-            packageParent.GetChild(i).gameObject.SetActive(i<l);
+            packageParent.GetChild(i).gameObject.SetActive(i<visibleCount);
         }
     }
 
