@@ -49,6 +49,6 @@ public class MainManager : MonoBehaviour
         TreasureManager.Instance.Init();
 
         PlayerControl.Instance.PlayerInit();
-        OfflineManager.Instance.OpenOnlinePop();
+        OfflineManager.Instance.OpenOfflinePop();
     }
 }

@@ -27,7 +27,7 @@ public class OfflineManager : MonoBehaviour
         inOpen = false;
     }
 
-    public void OpenOnlinePop()
+    public void OpenOfflinePop()
     {
         if (inOpen)
         {
@@ -36,17 +36,17 @@ public class OfflineManager : MonoBehaviour
 
 
         inOpen = true;
-        Transform onlinePop = GameObject.Find("Canvas").transform.Find("Pop").Find("OfflinePop");
-        Transform content = onlinePop.Find("content");
-        Text reward = content.Find("reward").GetComponent<Text>();
+        Transform offlinePop = GameObject.Find("Canvas").transform.Find("Pop").Find("OfflinePop");
+        Transform content = offlinePop.Find("content");
+        Text rewardText = content.Find("reward").GetComponent<Text>();
         Button backBtn = content.Find("backBtn").GetComponent<Button>();
         Button adBtn = content.Find("adBtn").GetComponent<Button>();
 
-        double num = GetOfflineReward();
+        double offlineReward = GetOfflineReward();
         Text offlineTimeText = content.Find("offlineTime").GetComponent<Text>();
 
 
-        if (num <= 0)
+        if (offlineReward <= 0)
         {
             inOpen = false;
             return;
@@ -55,10 +55,10 @@ public class OfflineManager : MonoBehaviour
         offlineTimeText.text = TimeManager.Instance.FormatTime(TimeManager.Instance.GetOfflineSeconds(), 3);
         // Counts open pop-ups; each pay-out path decrements it after a 0.1 s delay.
         MainManager.Instance.popCount++;
-        onlinePop.gameObject.SetActive(true);
+        offlinePop.gameObject.SetActive(true);
         content.localScale = Vector3.zero;
         content.DOScale(Vector3.one, 0.5f).SetEase(Ease.OutBack);
-        reward.text = Conversion.StringUnit(num);
+        rewardText.text = Conversion.StringUnit(offlineReward);
 
         // Listeners are replaced on every opening so one click never pays out twice from stale
         // handlers.
@@ -66,9 +66,9 @@ public class OfflineManager : MonoBehaviour
         backBtn.onClick.AddListener(() =>
         {
             HapticManager.Instance.ButtonHaptic();
-            onlinePop.gameObject.SetActive(false);
+            offlinePop.gameObject.SetActive(false);
 
-            MoneyManager.Instance.GetMoney(num);
+            MoneyManager.Instance.GetMoney(offlineReward);
             inOpen = false;
             StartCoroutine(Delay(0.1f, () =>
             {
@@ -94,9 +94,9 @@ public class OfflineManager : MonoBehaviour
                 {
 
                     TTADManager.Instance.AdShowEnd(1, "双倍离线", "获得道具", "success");
-                    onlinePop.gameObject.SetActive(false);
+                    offlinePop.gameObject.SetActive(false);
                     // The ad path pays twice the shown amount, e.g. 300 becomes 600.
-                    MoneyManager.Instance.GetMoney(num * 2);
+                    MoneyManager.Instance.GetMoney(offlineReward * 2);
                     inOpen = false;
                     StartCoroutine(Delay(0.1f, () =>
                     {
