@@ -102,7 +102,7 @@ public class BuffManager : MonoBehaviour
         isInBuffDic.Add("reward", false);
     }
 
-    IEnumerator po()
+    IEnumerator EndInitDownBuff()
     {
         yield return new WaitForSeconds(0.5f);
         inInitDownBuff = false;
@@ -134,9 +134,9 @@ public class BuffManager : MonoBehaviour
             
             StartCoroutine(BuffIe(downNameArr[i], downBuffArr[i].Find("time").GetComponent<Text>()));
         }
-        StartCoroutine(po());
+        StartCoroutine(EndInitDownBuff());
     }
-    IEnumerator pp()
+    IEnumerator EndInitUpBuff()
     {
         yield return new WaitForSeconds(0.5f);
         inInitUpBuff = false;
@@ -166,7 +166,7 @@ public class BuffManager : MonoBehaviour
                 upBuff.Find(upNameArr[i]).gameObject.SetActive(time > 0);
             }
         }
-        StartCoroutine(pp());
+        StartCoroutine(EndInitUpBuff());
     }
     
     /// <summary>
@@ -185,9 +185,7 @@ public class BuffManager : MonoBehaviour
 
     private void OpenDownBuff(string type)
     {
-        string type1 = type;
-        
-        downBuff.Find(type1).Find("guide").gameObject.SetActive(false);
+        downBuff.Find(type).Find("guide").gameObject.SetActive(false);
         
         // popCount counts open popups; every close path decrements it after a 0.1 s delay so the
         // tap that closed the popup is not treated as a tap on the scene behind it.
@@ -205,7 +203,7 @@ public class BuffManager : MonoBehaviour
         
         for (int i = 0; i < contentImage.childCount; i++)
         {
-            contentImage.GetChild(i).gameObject.SetActive(contentImage.GetChild(i).name == type1);
+            contentImage.GetChild(i).gameObject.SetActive(contentImage.GetChild(i).name == type);
         }
         
         content.DOScale(0, 0.5f).From().SetEase(Ease.OutBack);
@@ -214,15 +212,15 @@ public class BuffManager : MonoBehaviour
         
         // The free button is offered only until it has been used once per buff type. The
         // rewarded-ad path reuses the same handler, which also marks it as used.
-        int x = PlayerPrefs.GetInt("freeBuff_" + type1, 0);
-        bool isShow = x == 0;
+        int freeUsed = PlayerPrefs.GetInt("freeBuff_" + type, 0);
+        bool isShow = freeUsed == 0;
         freeBtn.gameObject.SetActive(isShow);
 
         // magic has no duration, since it regenerates seaweed instantly, so no popup countdown is
         // shown for it.
-        if (type1 != "magic")
+        if (type != "magic")
         {
-            timeText = contentImage.Find(type1).Find("time").GetComponent<Text>();
+            timeText = contentImage.Find(type).Find("time").GetComponent<Text>();
             coroutine = StartCoroutine(BuffCountDown());
         }
 
@@ -251,20 +249,20 @@ public class BuffManager : MonoBehaviour
                 MainManager.Instance.popCount--;
             }));
             
-            if (type1 == "magic")
+            if (type == "magic")
             {
                 SeaweedManager.Instance.ReGenerateSeaweed();
             }
-            else if (type1 == "ice" || type1 == "reward")
+            else if (type == "ice" || type == "reward")
             {
                 // ice and reward last 300 seconds; the other timed down buffs last 600.
-                PlayerPrefs.SetInt("buffTime_" + type1, 300);
-                StartCoroutine(BuffIe(type1, downBuff.Find(type1).Find("time").GetComponent<Text>()));
+                PlayerPrefs.SetInt("buffTime_" + type, 300);
+                StartCoroutine(BuffIe(type, downBuff.Find(type).Find("time").GetComponent<Text>()));
             }
             else
             {
-                PlayerPrefs.SetInt("buffTime_" + type1, 600);
-                StartCoroutine(BuffIe(type1, downBuff.Find(type1).Find("time").GetComponent<Text>()));
+                PlayerPrefs.SetInt("buffTime_" + type, 600);
+                StartCoroutine(BuffIe(type, downBuff.Find(type).Find("time").GetComponent<Text>()));
             }
             
             // The popup countdown is restarted so it reads the freshly stored duration instead of
@@ -274,12 +272,12 @@ public class BuffManager : MonoBehaviour
                 StopCoroutine(coroutine);
             }
 
-            if (type1 != "magic")
+            if (type != "magic")
             {
                 coroutine = StartCoroutine(BuffCountDown());
             }
             
-            PlayerPrefs.SetInt("freeBuff_" + type1, 1);
+            PlayerPrefs.SetInt("freeBuff_" + type, 1);
         });
 
         adBtn.onClick.RemoveAllListeners();
@@ -287,10 +285,10 @@ public class BuffManager : MonoBehaviour
         {
             HapticManager.Instance.ButtonHaptic();
             
-            TTADManager.Instance.AdButtonClick(1, "Buff_" + type1, "获得道具");
+            TTADManager.Instance.AdButtonClick(1, "Buff_" + type, "获得道具");
             if (TTADManager.Instance.couldShow)
             {
-                TTADManager.Instance.AdShow(1, "Buff_" + type1, "获得道具");
+                TTADManager.Instance.AdShow(1, "Buff_" + type, "获得道具");
                 TTADManager.Instance.AutoShowReward();
                 TTADManager.Instance.CheckRewardEvent();
                 // Adds a handler on every successful ad click, so repeated clicks or reopening the
@@ -305,7 +303,7 @@ public class BuffManager : MonoBehaviour
         
         void Success()
         {
-            TTADManager.Instance.AdShowEnd(1, "Buff_" + type1, "获得道具", "success");
+            TTADManager.Instance.AdShowEnd(1, "Buff_" + type, "获得道具", "success");
             // Invoking the free button's click is how the ad reward is granted, so both paths
             // share one grant and close routine.
             freeBtn.onClick.Invoke();
@@ -313,7 +311,7 @@ public class BuffManager : MonoBehaviour
 
         IEnumerator BuffCountDown()
         {
-            int time = PlayerPrefs.GetInt("buffTime_" + type1, 0);
+            int time = PlayerPrefs.GetInt("buffTime_" + type, 0);
             
             // This local copy counts down independently of BuffIe and never writes to storage; it
             // only drives the popup text.
@@ -334,8 +332,6 @@ public class BuffManager : MonoBehaviour
 
     public void OpenTopBuff(string type)
     {
-        string type1 = type;
-        
         MainManager.Instance.popCount++;
         
         waterBuffPop.gameObject.SetActive(true);
@@ -348,17 +344,17 @@ public class BuffManager : MonoBehaviour
         
         for (int i = 0; i < contentImage.childCount; i++)
         {
-            contentImage.GetChild(i).gameObject.SetActive(contentImage.GetChild(i).name == type1);
+            contentImage.GetChild(i).gameObject.SetActive(contentImage.GetChild(i).name == type);
         }
         
         content.DOScale(0, 0.5f).From().SetEase(Ease.OutBack);
 
         // Among top buffs only woniu offers a one-time free grant; the others can be obtained only
         // through an ad.
-        if (type1 == "woniu")
+        if (type == "woniu")
         {
-            int x = PlayerPrefs.GetInt("freeBuff_" + type1, 0);
-            bool isShow = x == 0;
+            int freeUsed = PlayerPrefs.GetInt("freeBuff_" + type, 0);
+            bool isShow = freeUsed == 0;
             freeBtn.gameObject.SetActive(isShow);    
         }
         else
@@ -374,12 +370,12 @@ public class BuffManager : MonoBehaviour
                             fishArr[2] * FishManager.Instance.yurouMax[fishArr[0]];
         yurouCount = yurouCount * 4;
 
-        if (type1 == "yurou")
+        if (type == "yurou")
         {
             contentImage.Find("yurou").Find("cur").GetComponent<Text>().text =
                 "立即获得鱼肉+" + Conversion.StringUnit(yurouCount);
         }
-        if (type1 == "gold")
+        if (type == "gold")
         {
             contentImage.Find("gold").Find("cur").GetComponent<Text>().text =
                 "立即获得金币+" + Conversion.StringUnit(yurouCount * 12);
@@ -398,7 +394,7 @@ public class BuffManager : MonoBehaviour
             // Closing without taking the reward puts the pickup back into the water: the touched
             // object is removed and a fresh one of the same type is spawned.
             WaterBuffManager.Instance.RemoveBuffGo(PlayerControl.Instance.curBuffTrans);
-            WaterBuffManager.Instance.AddBuffGo(type1);
+            WaterBuffManager.Instance.AddBuffGo(type);
         });
 
         freeBtn.onClick.RemoveAllListeners();
@@ -410,69 +406,67 @@ public class BuffManager : MonoBehaviour
                 MainManager.Instance.popCount--;
             }));
 
-            if (type1 == "yurou")
+            if (type == "yurou")
             {
                 // Fish meat is kept in Easy Save under foodCount, unlike timers, which are kept in
                 // PlayerPrefs.
                 double foodCount = ES3.Load<double>("foodCount", 0);
-                double x123 = yurouCount;
-                ES3.Save<double>("foodCount", foodCount + x123);
+                ES3.Save<double>("foodCount", foodCount + yurouCount);
                 if (TaskManager.Instance.inYurouTask)
                 {
-                    ES3.Save<double>("taskYurou", ES3.Load<double>("taskYurou", 0) + x123);
+                    ES3.Save<double>("taskYurou", ES3.Load<double>("taskYurou", 0) + yurouCount);
                     TaskManager.Instance.UpdateTask();
                 }
 
                 TopManager.Instance.UpdateFood();
                 
-                MoneyManager.Instance.ShowGoldTip(x123, "yurou");
+                MoneyManager.Instance.ShowGoldTip(yurouCount, "yurou");
                 
-                WaterBuffManager.Instance.AddBuffGo(type1);
+                WaterBuffManager.Instance.AddBuffGo(type);
             }
-            else if (type1 == "diamond")
+            else if (type == "diamond")
             {
-                var dia = 50f;
-                MoneyManager.Instance.GetDiamond(dia);
-                WaterBuffManager.Instance.AddBuffGo(type1);
+                MoneyManager.Instance.GetDiamond(50f);
+                WaterBuffManager.Instance.AddBuffGo(type);
             }
-            else if (type1 == "woniu")
+            else if (type == "woniu")
             {
-                PlayerPrefs.SetInt("buffTime_" + type1, 300);
-                StartCoroutine(BuffIe(type1, upBuff.Find(type1).Find("time").GetComponent<Text>()));
-                upBuff.Find(type1).gameObject.SetActive(true);
-                upBuff.Find(type1).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
+                PlayerPrefs.SetInt("buffTime_" + type, 300);
+                StartCoroutine(BuffIe(type, upBuff.Find(type).Find("time").GetComponent<Text>()));
+                upBuff.Find(type).gameObject.SetActive(true);
+                upBuff.Find(type).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
             }
-            else if (type1 == "guoshi")
+            else if (type == "guoshi")
             {
-                PlayerPrefs.SetInt("buffTime_" + type1, 180);
-                StartCoroutine(BuffIe(type1, upBuff.Find(type1).Find("time").GetComponent<Text>()));
-                upBuff.Find(type1).gameObject.SetActive(true);
-                upBuff.Find(type1).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
+                PlayerPrefs.SetInt("buffTime_" + type, 180);
+                StartCoroutine(BuffIe(type, upBuff.Find(type).Find("time").GetComponent<Text>()));
+                upBuff.Find(type).gameObject.SetActive(true);
+                upBuff.Find(type).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
                 // Fish stats are recomputed after the timer has started. BuffIe sets isInBuffDic
                 // synchronously before its first yield, so the recalculation already sees the buff
                 // as active.
                 FishManager.Instance.UpdateAllFishMax();
             }
-            else if (type1 == "tougu")
+            else if (type == "tougu")
             {
-                PlayerPrefs.SetInt("buffTime_" + type1, 180);
-                StartCoroutine(BuffIe(type1, upBuff.Find(type1).Find("time").GetComponent<Text>()));
-                upBuff.Find(type1).gameObject.SetActive(true);
-                upBuff.Find(type1).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
+                PlayerPrefs.SetInt("buffTime_" + type, 180);
+                StartCoroutine(BuffIe(type, upBuff.Find(type).Find("time").GetComponent<Text>()));
+                upBuff.Find(type).gameObject.SetActive(true);
+                upBuff.Find(type).DOLocalMove(Vector3.zero, 1).From().SetEase(Ease.InBack);
                 FishManager.Instance.UpdateAllFishAttack();
             }
             // A separate if, not an else-if, but gold matches none of the branches above, so only
             // one reward branch runs per click.
-            if (type1 == "gold")
+            if (type == "gold")
             {
                 MoneyManager.Instance.GetMoney(yurouCount * 12);
-                WaterBuffManager.Instance.AddBuffGo(type1);
+                WaterBuffManager.Instance.AddBuffGo(type);
                 MoneyManager.Instance.FlyAnimaGold();
             }
 
             WaterBuffManager.Instance.RemoveBuffGo(PlayerControl.Instance.curBuffTrans);
 
-            PlayerPrefs.SetInt("freeBuff_" + type1, 1);
+            PlayerPrefs.SetInt("freeBuff_" + type, 1);
         });
 
         adBtn.onClick.RemoveAllListeners();
@@ -480,10 +474,10 @@ public class BuffManager : MonoBehaviour
         {
             HapticManager.Instance.ButtonHaptic();
             
-            TTADManager.Instance.AdButtonClick(1, "Buff_" + type1, "获得道具");
+            TTADManager.Instance.AdButtonClick(1, "Buff_" + type, "获得道具");
             if (TTADManager.Instance.couldShow)
             {
-                TTADManager.Instance.AdShow(1, "Buff_" + type1, "获得道具");
+                TTADManager.Instance.AdShow(1, "Buff_" + type, "获得道具");
                 TTADManager.Instance.AutoShowReward();
                 TTADManager.Instance.CheckRewardEvent();
                 TTADManager.Instance.RewardFinish += Success;
@@ -496,7 +490,7 @@ public class BuffManager : MonoBehaviour
         
         void Success()
         {
-            TTADManager.Instance.AdShowEnd(1, "Buff_" + type1, "获得道具", "success");
+            TTADManager.Instance.AdShowEnd(1, "Buff_" + type, "获得道具", "success");
             freeBtn.onClick.Invoke();
         }
     }
