@@ -98,10 +98,10 @@ public class GameData : MonoBehaviour
     private void InitYutang()
     {
         // Each sheet is read by name, and a renamed sheet in the spreadsheet breaks loading here.
-        var nv = GameBook["鱼塘等级"];
+        var sheet = GameBook["鱼塘等级"];
         // Row 0 is skipped in every sheet, and column 0 of each data row is skipped too. So a row
         // with 11 cells gives an array of 10 values.
-        var row1 = nv[1];
+        var row1 = sheet[1];
         yutangUpgradeExp = new float[row1.Count - 1];
         for (int i = 1; i < row1.Count; i++)
         {
@@ -109,7 +109,7 @@ public class GameData : MonoBehaviour
             // index n - 1.
             yutangUpgradeExp[i - 1] = row1[i].Convert<float>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         yutangUpgradeReward = new int[row2.Count - 1];
         for (int i = 1; i < row2.Count; i++)
         {
@@ -119,8 +119,8 @@ public class GameData : MonoBehaviour
 
     private void InitShuicao()
     {
-        var nv = GameBook["水草"];
-        var row1 = nv[1];
+        var sheet = GameBook["水草"];
+        var row1 = sheet[1];
         shuicaoExp = new float[row1.Count - 1];
         for (int i = 1; i < row1.Count; i++)
         {
@@ -128,13 +128,13 @@ public class GameData : MonoBehaviour
         }
         // Rows of one sheet are sized separately, and nothing checks that they have the same
         // length.
-        var row2 = nv[2];
+        var row2 = sheet[2];
         shuicaoTizhong = new double[row2.Count - 1];
         for (int i = 1; i < row2.Count; i++)
         {
             shuicaoTizhong[i - 1] = row2[i].Convert<double>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         shuicaoHealth = new double[row3.Count - 1];
         for (int i = 1; i < row3.Count; i++)
         {
@@ -144,8 +144,8 @@ public class GameData : MonoBehaviour
 
     private void InitYuqun()
     {
-        var nv = GameBook["鱼群数量"];
-        var row = nv[1];
+        var sheet = GameBook["鱼群数量"];
+        var row = sheet[1];
         // Indexed by fishCount - 1 in GuanliManager. With 50 value columns, the 51st purchase
         // reads past the end.
         yuqunXiaohaoCount = new double[row.Count-1];
@@ -157,8 +157,8 @@ public class GameData : MonoBehaviour
     
     private void InitYurou()
     {
-        var nv = GameBook["鱼肉上限"];
-        var row = nv[1];
+        var sheet = GameBook["鱼肉上限"];
+        var row = sheet[1];
         yurouMax = new double[row.Count-1];
         for (int i = 1; i < row.Count; i++)
         {
@@ -168,20 +168,20 @@ public class GameData : MonoBehaviour
     
     private void InitBanzhuan()
     {
-        var nv = GameBook["搬砖工人"];
-        var row1 = nv[1];
+        var sheet = GameBook["搬砖工人"];
+        var row1 = sheet[1];
         banzhuanCount = new double[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             banzhuanCount[i-1] = row1[i].Convert<double>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         banzhuanUpgradePrice = new double[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
             banzhuanUpgradePrice[i-1] = row2[i].Convert<double>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         jiagongMax = new double[row3.Count-1];
         for (int i = 1; i < row3.Count; i++)
         {
@@ -191,14 +191,14 @@ public class GameData : MonoBehaviour
     
     private void InitChuanfu()
     {
-        var nv = GameBook["船夫"];
-        var row1 = nv[1];
+        var sheet = GameBook["船夫"];
+        var row1 = sheet[1];
         chuanfuCount = new double[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             chuanfuCount[i-1] = row1[i].Convert<double>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         chuanfuUpgradePrice = new double[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
@@ -208,20 +208,20 @@ public class GameData : MonoBehaviour
     
     private void InitCishen()
     {
-        var nv = GameBook["刺身工厂"];
-        var row1 = nv[1];
+        var sheet = GameBook["刺身工厂"];
+        var row1 = sheet[1];
         cishenXiaolv = new double[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             cishenXiaolv[i-1] = row1[i].Convert<double>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         cishenMax = new double[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
             cishenMax[i-1] = row2[i].Convert<double>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         cishenUpgradePrice = new double[row3.Count-1];
         for (int i = 1; i < row3.Count; i++)
         {
@@ -231,20 +231,20 @@ public class GameData : MonoBehaviour
 
     private void InitZhuyu()
     {
-        var nv = GameBook["煮鱼工厂"];
-        var row1 = nv[1];
+        var sheet = GameBook["煮鱼工厂"];
+        var row1 = sheet[1];
         zhuyuXiaolv = new double[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             zhuyuXiaolv[i-1] = row1[i].Convert<double>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         zhuyuMax = new double[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
             zhuyuMax[i-1] = row2[i].Convert<double>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         zhuyuUpgradePrice = new double[row3.Count-1];
         for (int i = 1; i < row3.Count; i++)
         {
@@ -254,20 +254,20 @@ public class GameData : MonoBehaviour
 
     private void InitKaoyu()
     {
-        var nv = GameBook["烤鱼工厂"];
-        var row1 = nv[1];
+        var sheet = GameBook["烤鱼工厂"];
+        var row1 = sheet[1];
         kaoyuXiaolv = new double[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             kaoyuXiaolv[i-1] = row1[i].Convert<double>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         kaoyuMax = new double[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
             kaoyuMax[i-1] = row2[i].Convert<double>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         kaoyuUpgradePrice = new double[row3.Count-1];
         for (int i = 1; i < row3.Count; i++)
         {
@@ -277,14 +277,14 @@ public class GameData : MonoBehaviour
     
     private void InitTask()
     {
-        var nv = GameBook["主线任务"];
-        var row1 = nv[1];
+        var sheet = GameBook["主线任务"];
+        var row1 = sheet[1];
         taskDiamond = new int[row1.Count-1];
         for (int i = 1; i < row1.Count; i++)
         {
             taskDiamond[i-1] = row1[i].Convert<int>();
         }
-        var row2 = nv[2];
+        var row2 = sheet[2];
         taskType = new string[row2.Count-1];
         for (int i = 1; i < row2.Count; i++)
         {
@@ -292,7 +292,7 @@ public class GameData : MonoBehaviour
             // the same task.
             taskType[i-1] = row2[i].Convert<string>();
         }
-        var row3 = nv[3];
+        var row3 = sheet[3];
         taskParam = new double[row3.Count-1];
         for (int i = 1; i < row3.Count; i++)
         {
