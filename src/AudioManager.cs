@@ -82,153 +82,153 @@ public class AudioManager : MonoBehaviour {
            // longer clips are cut off.
            GameObject go = Instantiate(audioSource, transform);
 
-            AudioSource a = go.GetComponent<AudioSource>();
+            AudioSource source = go.GetComponent<AudioSource>();
             if (name == "按钮点击")
             {
-                a.clip = clickBtn;
-                a.volume = 1;
+                source.clip = clickBtn;
+                source.volume = 1;
             }
             else if(name == "任务完成")
             {
-                a.clip = taskFinish;
-                a.volume = 0.8f;
+                source.clip = taskFinish;
+                source.volume = 0.8f;
             }
             else if(name == "获得金币")
             {
-                a.clip = getMoney;
-                a.volume = 1;
+                source.clip = getMoney;
+                source.volume = 1;
             }
             else if(name == "获得钻石")
             {
-                a.clip = getDiamond;
-                a.volume = 1;
+                source.clip = getDiamond;
+                source.volume = 1;
             }
             else if (name == "落水")
             {
-                a.clip = dropWater;
-                a.volume = 1;
-                a.pitch = 0.8f;
+                source.clip = dropWater;
+                source.volume = 1;
+                source.pitch = 0.8f;
             }
             else if(name=="鱼落水")
             {
-                a.clip = dropWater;
-                a.volume = 0.75f;
-                a.pitch = 1.3f;
+                source.clip = dropWater;
+                source.volume = 0.75f;
+                source.pitch = 1.3f;
             }
             else if(name=="魔法")
             {
-                a.clip = magic;
-                a.volume = 1;
+                source.clip = magic;
+                source.volume = 1;
             }
             else if(name=="俘虏")
             {
-                a.clip = fulu;
-                a.volume = 1;
+                source.clip = fulu;
+                source.volume = 1;
             }
             else  if (name == "合成")
             {
-                a.clip = merge;
-                a.volume = 1;
+                source.clip = merge;
+                source.volume = 1;
             }
             else if (name == "开战")
             {
-                a.clip = startBattle;
-                a.volume = 1;
+                source.clip = startBattle;
+                source.volume = 1;
             }
             else if (name == "战斗胜利")
             {
-                a.clip = winBattle;
-                a.volume = 1;
+                source.clip = winBattle;
+                source.volume = 1;
             }
             else if (name == "战斗失败")
             {
-                a.clip = failBattle;
-                a.volume = 1;
+                source.clip = failBattle;
+                source.volume = 1;
             }
             else if (name == "劈砍")
             {
-                a.clip = pikan;
-                a.volume = 1;
-                a.pitch = Random.Range(0.8f, 1.2f);
+                source.clip = pikan;
+                source.volume = 1;
+                source.pitch = Random.Range(0.8f, 1.2f);
                 pikanCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if(name== "锤子")
             {
-                a.clip = chuizi;
-                a.volume = 0.75f;
-                a.pitch = Random.Range(1.1f, 1.2f);
+                source.clip = chuizi;
+                source.volume = 0.75f;
+                source.pitch = Random.Range(1.1f, 1.2f);
             }
             else if (name == "射击物理")
             {
-                a.clip = shootWuli;
-                a.volume = 1;
-                a.pitch = Random.Range(0.8f, 1.0f);
+                source.clip = shootWuli;
+                source.volume = 1;
+                source.pitch = Random.Range(0.8f, 1.0f);
                 shootWuliCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if (name == "射击物理大")
             {
-                a.clip = shootWuli;
-                a.volume = 1;
-                a.pitch = 1.2f;
+                source.clip = shootWuli;
+                source.volume = 1;
+                source.pitch = 1.2f;
             }
             else if(name == "冰冻")
             {
-                a.clip = bingdong;
-                a.volume = 1;
-                a.pitch = 1.0f;
+                source.clip = bingdong;
+                source.volume = 1;
+                source.pitch = 1.0f;
             }
             else if (name == "射击魔法")
             {
-                a.clip = shootMofa;
-                a.volume = 1;
-                a.pitch = Random.Range(0.8f, 1.2f);
+                source.clip = shootMofa;
+                source.volume = 1;
+                source.pitch = Random.Range(0.8f, 1.2f);
                 shootMofaCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if (name == "爆炸")
             {
-                a.clip = baozha;
-                a.volume = 1;
-                a.pitch = Random.Range(0.8f, 1.2f);
+                source.clip = baozha;
+                source.volume = 1;
+                source.pitch = Random.Range(0.8f, 1.2f);
                 baozhaCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if (name == "eat")
             {
-                a.clip = eat;
-                a.volume = 1;
-                a.pitch = Random.Range(0.8f, 1.2f);
+                source.clip = eat;
+                source.volume = 1;
+                source.pitch = Random.Range(0.8f, 1.2f);
                 eatCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if(name =="火焰")
             {
-                a.clip = huoyan;
-                a.volume = 1;
-                a.pitch = Random.Range(0.9f, 1.1f);
+                source.clip = huoyan;
+                source.volume = 1;
+                source.pitch = Random.Range(0.9f, 1.1f);
                 huoyanCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if(name == "恢复")
             {
-                a.clip = huifu;
-                a.volume = 1;
-                a.pitch = 0.9f;
+                source.clip = huifu;
+                source.volume = 1;
+                source.pitch = 0.9f;
                 huifuCd = false;
                 StartCoroutine(AudioCd(name));
             }
             else if (name == "大恢复")
             {
-                a.clip = huifu;
-                a.volume = 1;
-                a.pitch = 1.1f;
+                source.clip = huifu;
+                source.volume = 1;
+                source.pitch = 1.1f;
             }
             else if(name =="眩晕")
             {
-                a.clip = xuanyun;
-                a.volume = 0.7f;
+                source.clip = xuanyun;
+                source.volume = 0.7f;
                 xuanyunCd = false;
                 StartCoroutine(AudioCd(name));
             }
@@ -237,7 +237,7 @@ public class AudioManager : MonoBehaviour {
                 // Unknown names return after instantiating, so that copy is never destroyed.
                 return;
             }
-            a.Play();
+            source.Play();
             Destroy(go, 5);
         }
     }
