@@ -22,15 +22,15 @@ public class AutoHideUi : MonoBehaviour {
     {
         while (true)
         {
-            float a = Vector3.Distance(transform.position, player.position);
+            float distance = Vector3.Distance(transform.position, player.position);
             // Comparing scale to exactly 0 or above 0 keeps a tween from restarting; the 0.5 s
             // wait lets it finish first.
-            if (a < hideDistance&&transform.localScale.x==0)
+            if (distance < hideDistance&&transform.localScale.x==0)
             {
                 transform.DOScale(initScale, 0.5f).SetEase(Ease.OutBack);
                 yield return new WaitForSeconds(0.5f);
             }
-            else if (a >= hideDistance&& transform.localScale.x>0)
+            else if (distance >= hideDistance&& transform.localScale.x>0)
             {
                 transform.DOScale(0, 0.5f);
                 yield return new WaitForSeconds(0.5f);
