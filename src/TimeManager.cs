@@ -35,10 +35,9 @@ public class TimeManager : MonoBehaviour
         DateTime nowTime = UnbiasedTime.Instance.Now();
         // With no saved time the default is now, so the first run reports 0 offline seconds.
         DateTime lastTime = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("offlineTime", nowTime.ToBinary().ToString())));
-        TimeSpan timeSpan2 = nowTime.Subtract(lastTime);
+        TimeSpan offlineSpan = nowTime.Subtract(lastTime);
         // Truncates to whole seconds; an earlier clock can give a negative result.
-        int totalSeconds = (int)timeSpan2.TotalSeconds;
-        return totalSeconds;
+        return (int)offlineSpan.TotalSeconds;
     }
     /// <summary>
     /// type 1 gives "ss", 2 gives "mm:ss", anything else "hh:mm:ss". Example: 3725 with type 3
@@ -70,9 +69,9 @@ public class TimeManager : MonoBehaviour
     IEnumerator CheckNewDay()
     {
         string userAgent = "Mozilla/5.0 (Windows NT 10.0; WOW64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/55.0.2883.87 Safari/537.36";
-        Dictionary<string, string> dic = new Dictionary<string, string>();
-        dic["User-Agent"] = userAgent;
-        WWW req = new WWW("http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=2", null, dic);
+        Dictionary<string, string> headers = new Dictionary<string, string>();
+        headers["User-Agent"] = userAgent;
+        WWW req = new WWW("http://www.hko.gov.hk/cgi-bin/gts/time5a.pr?a=2", null, headers);
         yield return req;
         if (req.error == null)
         {
@@ -80,10 +79,10 @@ public class TimeManager : MonoBehaviour
 
             // Takes the 10 digits after the first '=' as Unix seconds; appending seven zeros turns
             // them into 100ns ticks for TimeSpan.
-            string d = req.text.Split('=')[1].Substring(0, 10);
+            string unixSeconds = req.text.Split('=')[1].Substring(0, 10);
             System.DateTime startTime = System.TimeZone.CurrentTimeZone.ToLocalTime(new System.DateTime(1970, 1, 1));
-            long lTime = long.Parse(d + "0000000");
-            System.TimeSpan toNow = new System.TimeSpan(lTime);
+            long ticks = long.Parse(unixSeconds + "0000000");
+            System.TimeSpan toNow = new System.TimeSpan(ticks);
             System.DateTime dateTime = startTime.Add(toNow);
 
             // Any change in day of year starts a new day, including the year wrap where the value
