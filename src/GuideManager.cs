@@ -116,9 +116,9 @@ public class GuideManager : MonoBehaviour
 
     public void HideGuide()
     {
-        foreach (var i in tempGuides)
+        foreach (var guide in tempGuides)
         {
-            i.SetActive(false);
+            guide.SetActive(false);
         }
         tempGuides = new List<GameObject>();
     }
