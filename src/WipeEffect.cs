@@ -32,14 +32,14 @@ public class WipeEffect : MonoBehaviour {
 
     public void StartWipe(System.Action action)
     {
-        StartCoroutine(production(wipeScreen,action));
+        StartCoroutine(Wipe(wipeScreen,action));
     }
 
     /// <summary>
     /// The screen is covered first and action runs while it is hidden. After a 0.5 s pause the
     /// screen is revealed, so the change is never seen happening.
     /// </summary>
-    IEnumerator production(TransitionBase transitionBase,System.Action action)
+    IEnumerator Wipe(TransitionBase transitionBase,System.Action action)
     {
         List<TransitionBase> transitions = new List<TransitionBase>();
         transitions.Add(transitionBase);
