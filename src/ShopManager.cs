@@ -28,10 +28,10 @@ public class ShopManager : MonoBehaviour
 
 	public void Init()
 	{
-		Transform transform = GameObject.Find("Canvas").transform;
-		this.shopPop = transform.Find("Pop").Find("ShopPop");
-		this.getFishPop = transform.Find("Pop").Find("GetFishPop");
-		this.unlockFishPop = transform.Find("Pop").Find("UnlockFishPop");
+		Transform canvasTrans = GameObject.Find("Canvas").transform;
+		this.shopPop = canvasTrans.Find("Pop").Find("ShopPop");
+		this.getFishPop = canvasTrans.Find("Pop").Find("GetFishPop");
+		this.unlockFishPop = canvasTrans.Find("Pop").Find("UnlockFishPop");
 		// Saved cooldowns are restored here, so TimeManager must already be set up before Init
 		// runs.
 		this.ReFreeBuyTimeCd();
@@ -43,11 +43,11 @@ public class ShopManager : MonoBehaviour
 		HapticManager.Instance.ButtonHaptic();
 		MainManager.Instance.popCount++;
 		this.shopPop.gameObject.SetActive(true);
-		Transform transform = this.shopPop.Find("content");
-		transform.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
-		Button component = transform.Find("backBtn").GetComponent<Button>();
-		component.onClick.RemoveAllListeners();
-		component.onClick.AddListener(delegate()
+		Transform content = this.shopPop.Find("content");
+		content.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
+		Button backBtn = content.Find("backBtn").GetComponent<Button>();
+		backBtn.onClick.RemoveAllListeners();
+		backBtn.onClick.AddListener(delegate()
 		{
 			HapticManager.Instance.ButtonHaptic();
 			this.shopPop.gameObject.SetActive(false);
@@ -63,22 +63,22 @@ public class ShopManager : MonoBehaviour
 
 	private void UpdateShopInfo()
 	{
-		Transform transform = this.shopPop.Find("content").Find("新手礼包");
-		Transform transform2 = this.shopPop.Find("content").Find("每日超值");
-		Transform transform3 = this.shopPop.Find("content").Find("卡包");
-		Transform transform4 = this.shopPop.Find("content").Find("鱼骨");
+		Transform newbieTrans = this.shopPop.Find("content").Find("新手礼包");
+		Transform dailyTrans = this.shopPop.Find("content").Find("每日超值");
+		Transform cardPackTrans = this.shopPop.Find("content").Find("卡包");
+		Transform boneTrans = this.shopPop.Find("content").Find("鱼骨");
 		UpdatePackageInfo();
 		UpdateDailyInfo();
 		void UpdatePackageInfo()
 		{
-			Button component = transform3.Find("高级卡包").Find("adBtn").GetComponent<Button>();
-			Text component2 = transform3.Find("高级卡包").Find("remain").GetComponent<Text>();
-			Text remainBaodiCountText = transform3.Find("史诗卡包").Find("remain").GetComponent<Text>();
-			Button component3 = transform3.Find("史诗卡包").Find("Btn").GetComponent<Button>();
-			Button freeBtn = transform3.Find("史诗卡包").Find("free").GetComponent<Button>();
+			Button gaojiAdBtn = cardPackTrans.Find("高级卡包").Find("adBtn").GetComponent<Button>();
+			Text remainText = cardPackTrans.Find("高级卡包").Find("remain").GetComponent<Text>();
+			Text remainBaodiCountText = cardPackTrans.Find("史诗卡包").Find("remain").GetComponent<Text>();
+			Button shishiBtn = cardPackTrans.Find("史诗卡包").Find("Btn").GetComponent<Button>();
+			Button freeBtn = cardPackTrans.Find("史诗卡包").Find("free").GetComponent<Button>();
 			int remainCount = PlayerPrefs.GetInt("freePackageCount", 5);
 			int remainBaodiCount = PlayerPrefs.GetInt("remainBaodiCount", 10);
-			component2.text = "今日剩余可领取次数:" + remainCount;
+			remainText.text = "今日剩余可领取次数:" + remainCount;
 			remainBaodiCountText.text = "再抽" + remainBaodiCount + "次必出橙色士兵";
 			// The free button shows only until "shopDiamondGuide" is set. OnDiamondBuy sets it on
 			// the first draw, so only one free diamond draw is offered.
@@ -99,8 +99,8 @@ public class ShopManager : MonoBehaviour
 				remainBaodiCountText.text = "再抽" + remainBaodiCount + "次必出橙色士兵";
 				freeBtn.gameObject.SetActive(false);
 			});
-			component.onClick.RemoveAllListeners();
-			component.onClick.AddListener(delegate()
+			gaojiAdBtn.onClick.RemoveAllListeners();
+			gaojiAdBtn.onClick.AddListener(delegate()
 			{
 				HapticManager.Instance.ButtonHaptic();
 				if (remainCount > 0)
@@ -133,8 +133,8 @@ public class ShopManager : MonoBehaviour
 					TipPop.GenerateTip("免费次数不足", 0.5f);
 				}
 			});
-			component3.onClick.RemoveAllListeners();
-			component3.onClick.AddListener(delegate()
+			shishiBtn.onClick.RemoveAllListeners();
+			shishiBtn.onClick.AddListener(delegate()
 			{
 				HapticManager.Instance.ButtonHaptic();
 				if (!FormatManager.Instance.CheckAllEmpty())
@@ -155,12 +155,12 @@ public class ShopManager : MonoBehaviour
 		}
 		void UpdateDailyInfo()
 		{
-			Text component4 = transform2.Find("remain").GetComponent<Text>();
-			Button component5 = transform2.Find("adBtn").GetComponent<Button>();
+			Text dailyRemainText = dailyTrans.Find("remain").GetComponent<Text>();
+			Button dailyAdBtn = dailyTrans.Find("adBtn").GetComponent<Button>();
 			int dailyDiamondRemainCount = PlayerPrefs.GetInt("dailyDiamondRemainCount", 5);
-			component4.text = "今日剩余可领取次数:" + dailyDiamondRemainCount;
-			component5.onClick.RemoveAllListeners();
-			component5.onClick.AddListener(delegate()
+			dailyRemainText.text = "今日剩余可领取次数:" + dailyDiamondRemainCount;
+			dailyAdBtn.onClick.RemoveAllListeners();
+			dailyAdBtn.onClick.AddListener(delegate()
 			{
 				if (dailyDiamondRemainCount > 0)
 				{
@@ -193,22 +193,22 @@ public class ShopManager : MonoBehaviour
 
 	private void ReDailyTimeCd()
 	{
-		int num = PlayerPrefs.GetInt("dailyTimeCd", 0);
+		int time = PlayerPrefs.GetInt("dailyTimeCd", 0);
 		int offlineSeconds = TimeManager.Instance.GetOfflineSeconds();
 		// Time spent offline counts toward the cooldown. For example, 300 saved minus 120 offline
 		// leaves 180. Any negative result is clamped to 0, which hides the timer.
-		num -= offlineSeconds;
-		if (num <= 0)
+		time -= offlineSeconds;
+		if (time <= 0)
 		{
-			num = 0;
+			time = 0;
 		}
-		this.DailyTimeCd(num);
+		this.DailyTimeCd(time);
 	}
 
 	private void DailyTimeCd(int time)
 	{
-		Transform transform = this.shopPop.Find("content").Find("每日超值");
-		Button timeBtn = transform.Find("timeBtn").GetComponent<Button>();
+		Transform dailyTrans = this.shopPop.Find("content").Find("每日超值");
+		Button timeBtn = dailyTrans.Find("timeBtn").GetComponent<Button>();
 		Text timeText = timeBtn.transform.Find("price").GetComponent<Text>();
 		// A zero cooldown hides the timer and starts no countdown.
 		if (time == 0)
@@ -245,14 +245,14 @@ public class ShopManager : MonoBehaviour
 
 	private void ReFreeBuyTimeCd()
 	{
-		int num = PlayerPrefs.GetInt("freeBuyTimeCd", 0);
+		int time = PlayerPrefs.GetInt("freeBuyTimeCd", 0);
 		int offlineSeconds = TimeManager.Instance.GetOfflineSeconds();
-		num -= offlineSeconds;
-		if (num <= 0)
+		time -= offlineSeconds;
+		if (time <= 0)
 		{
-			num = 0;
+			time = 0;
 		}
-		this.FreeBuyTimeCd(num);
+		this.FreeBuyTimeCd(time);
 	}
 
 	private void FreeBuyTimeCd(int time)
@@ -292,10 +292,10 @@ public class ShopManager : MonoBehaviour
 	private void OnFreeBuy()
 	{
 		Transform pop = this.shopPop.Find("content").Find("adPop");
-		Transform transform = pop.Find("content");
+		Transform content = pop.Find("content");
 		GameObject card1 = pop.Find("card1").gameObject;
 		GameObject card2 = pop.Find("card2").gameObject;
-		Transform cell1 = transform.Find("cell").GetChild(0);
+		Transform cell1 = content.Find("cell").GetChild(0);
 		Color psColor1 = new Color(1f, 1f, 1f, 1f);
 		Color psColor2 = new Color(0f, 0.12941177f, 1f, 1f);
 		Color psColor3 = new Color(0.7176471f, 0f, 1f, 1f);
@@ -307,8 +307,8 @@ public class ShopManager : MonoBehaviour
 			psColor3,
 			psColor4
 		};
-		Text title = transform.Find("Text").GetComponent<Text>();
-		Button claimBtn = transform.Find("claimBtn").GetComponent<Button>();
+		Text title = content.Find("Text").GetComponent<Text>();
+		Button claimBtn = content.Find("claimBtn").GetComponent<Button>();
 		Sprite[] rateSprite = FishBookManager.Instance.fishRateSprite;
 		title.gameObject.SetActive(false);
 		claimBtn.gameObject.SetActive(false);
@@ -434,12 +434,12 @@ public class ShopManager : MonoBehaviour
 	private void OnDiamondBuy()
 	{
 		Transform pop = this.shopPop.Find("content").Find("diamondPop");
-		Transform transform = pop.Find("content");
+		Transform content = pop.Find("content");
 		GameObject card1 = pop.Find("card1").gameObject;
 		GameObject card2 = pop.Find("card2").gameObject;
-		Transform cell1 = transform.Find("cell").GetChild(0);
-		Transform cell2 = transform.Find("cell").GetChild(1);
-		Transform cell3 = transform.Find("cell").GetChild(2);
+		Transform cell1 = content.Find("cell").GetChild(0);
+		Transform cell2 = content.Find("cell").GetChild(1);
+		Transform cell3 = content.Find("cell").GetChild(2);
 		Color psColor1 = new Color(1f, 1f, 1f, 1f);
 		Color psColor2 = new Color(0f, 0.12941177f, 1f, 1f);
 		Color psColor3 = new Color(0.7176471f, 0f, 1f, 1f);
@@ -452,8 +452,8 @@ public class ShopManager : MonoBehaviour
 			psColor4
 		};
 		int openCount = 0;
-		Text title = transform.Find("Text").GetComponent<Text>();
-		Button claimBtn = transform.Find("claimBtn").GetComponent<Button>();
+		Text title = content.Find("Text").GetComponent<Text>();
+		Button claimBtn = content.Find("claimBtn").GetComponent<Button>();
 		Sprite[] rateSprite = FishBookManager.Instance.fishRateSprite;
 		GameObject curSelect = null;
 		title.gameObject.SetActive(false);
@@ -606,36 +606,36 @@ public class ShopManager : MonoBehaviour
 	{
 		FormatManager.Instance.OnGiftClaim(fishInfo);
 		this.getFishPop.gameObject.SetActive(true);
-		Transform transform = this.getFishPop.Find("content");
-		transform.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
-		Text name = transform.Find("title").Find("Text").GetComponent<Text>();
-		Image img = transform.Find("barrackCell").Find("mask").Find("target").GetComponent<Image>();
-		Transform star = transform.Find("barrackCell").Find("star");
-		Text formText = transform.Find("from").GetComponent<Text>();
-		Button claimBtn = transform.Find("claimBtn").GetComponent<Button>();
+		Transform content = this.getFishPop.Find("content");
+		content.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
+		Text nameText = content.Find("title").Find("Text").GetComponent<Text>();
+		Image img = content.Find("barrackCell").Find("mask").Find("target").GetComponent<Image>();
+		Transform star = content.Find("barrackCell").Find("star");
+		Text fromText = content.Find("from").GetComponent<Text>();
+		Button claimBtn = content.Find("claimBtn").GetComponent<Button>();
 		// fishInfo has the form "name_stars", as in "name_2". A unit name that contains '_' would
 		// split wrongly and break the int.Parse below.
-		string[] array = fishInfo.Split(new char[] { '_' });
-		string text = array[0];
-		int num = int.Parse(array[1]);
+		string[] infoParts = fishInfo.Split(new char[] { '_' });
+		string fishName = infoParts[0];
+		int starCount = int.Parse(infoParts[1]);
 		Action action = null;
 		// This reads the flag after OnGiftClaim has run. The unlock pop-up is queued on the claim
 		// button, so it appears only after the obtained pop-up closes.
-		if (PlayerPrefs.GetInt(text + "_unlock", 0) == 0)
+		if (PlayerPrefs.GetInt(fishName + "_unlock", 0) == 0)
 		{
 			action += delegate()
 			{
-				this.UnlockFish(text);
+				this.UnlockFish(fishName);
 			};
 		}
-		FishBookManager.Instance.SetCellColor(transform.Find("barrackCell"), text);
-		name.text = text;
-		img.sprite = FishBookManager.Instance.fishSpriteDic[text];
+		FishBookManager.Instance.SetCellColor(content.Find("barrackCell"), fishName);
+		nameText.text = fishName;
+		img.sprite = FishBookManager.Instance.fishSpriteDic[fishName];
 		for (int i = 0; i < star.childCount; i++)
 		{
-			star.GetChild(i).gameObject.SetActive(i < num);
+			star.GetChild(i).gameObject.SetActive(i < starCount);
 		}
-		formText.text = FishBookManager.Instance.fishContent[text];
+		fromText.text = FishBookManager.Instance.fishContent[fishName];
 		claimBtn.onClick.RemoveAllListeners();
 		claimBtn.onClick.AddListener(delegate()
 		{
@@ -651,14 +651,14 @@ public class ShopManager : MonoBehaviour
 	public void UnlockFish(string name)
 	{
 		this.unlockFishPop.gameObject.SetActive(true);
-		Transform transform = this.unlockFishPop.Find("content");
-		transform.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
-		Image img = transform.Find("barrackCell").Find("mask").Find("target").GetComponent<Image>();
-		Transform rotate = transform.Find("rotate");
-		Text nameText = transform.Find("name").GetComponent<Text>();
-		Button claimBtn = transform.Find("claimBtn").GetComponent<Button>();
-		transform.Find("from").GetComponent<Text>().text = this.CheckFishFrom(name);
-		FishBookManager.Instance.SetCellColor(transform.Find("barrackCell"), name);
+		Transform content = this.unlockFishPop.Find("content");
+		content.DOScale(0f, 0.5f).From<Tweener>().SetEase(Ease.OutBack);
+		Image img = content.Find("barrackCell").Find("mask").Find("target").GetComponent<Image>();
+		Transform rotate = content.Find("rotate");
+		Text nameText = content.Find("name").GetComponent<Text>();
+		Button claimBtn = content.Find("claimBtn").GetComponent<Button>();
+		content.Find("from").GetComponent<Text>().text = this.CheckFishFrom(name);
+		FishBookManager.Instance.SetCellColor(content.Find("barrackCell"), name);
 		nameText.text = name;
 		img.sprite = FishBookManager.Instance.fishSpriteDic[name];
 		rotate.localEulerAngles = Vector3.zero;
