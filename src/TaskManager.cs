@@ -300,9 +300,9 @@ public class TaskManager : MonoBehaviour
     /// </summary>
     void InitContent()
     {
-        int taskType_Count = taskType.Length;
-        taskContent = new string[taskType_Count];
-        for (int i = 0; i < taskType_Count; i++)
+        int taskCount = taskType.Length;
+        taskContent = new string[taskCount];
+        for (int i = 0; i < taskCount; i++)
         {
             if (taskType[i] == "GetWool")
             {
